@@ -74,7 +74,7 @@ namespace FennoTo
                 dlg.ShowDialog();
                 if (DialogResult == false) return;
 
-                if (dlg.ResultAction == DlgIgnorFile.Action.GoAhead)
+                if (dlg.ResultAction == DlgIgnorFile.Action.Continue)
                 {
                     sendTargetFiles = inFiles;
                 }
@@ -110,7 +110,7 @@ namespace FennoTo
             {
                 var kind = ContentManager.GetContentKind(file);
 
-                if (kind == ContentManager.ContentKind.NotAllowed)
+                if (kind == ContentManager.ContentKind.Non)
                 {
                     notAllowedFiles.Add(file);
                 }

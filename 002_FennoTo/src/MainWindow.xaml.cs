@@ -138,7 +138,7 @@ namespace FennoTo
         {
             ContentManager.ContentKind kind = ContentManager.Content.CurrentKind;
 
-            if (kind == ContentManager.ContentKind.Unknown)
+            if (kind == ContentManager.ContentKind.Non)
             {
                 this.LblContentStatus.Content = "";
             }
@@ -250,7 +250,7 @@ namespace FennoTo
                 EditConnection dlg = new EditConnection(connection);
                 dlg.Owner = this;
                 dlg.ShowDialog();
-                if (dlg.Result == ResultAction.Cancel)
+                if (dlg.Result == EditConnection.EditResult.Cancel)
                 {
                     this.CmbAddNew.SelectedIndex = -1;
                     return;
@@ -335,7 +335,7 @@ namespace FennoTo
                     dlg.ShowDialog();
                     switch (dlg.ResultAction)
                     {
-                        case ResultAction.Retry:
+                        case DlgConnectingFailed.Action.Retry:
                             ConnectionManager.Connection.DefaultPassword = connection.Password;
                             _Timer.Tag = connection;
                             _Timer.Start();
@@ -390,7 +390,7 @@ namespace FennoTo
 
             ClearCacheFiles();
             ConnectionManager.Connection.Save();
-            Settings.Default.Save();
+            Properties.Settings.Default.Save();
 
             // システム的に残っているスレッドが終了できていないケースがあるため強制的に終了させる
             System.Environment.Exit(0);
@@ -664,7 +664,7 @@ namespace FennoTo
                     System.Diagnostics.Process.Start(Properties.Resources.URLSmartphoneHP);
                     break;
                 case "MenuMelvoFenHP":
-                    System.Diagnostics.Process.Start(Properties.Resources.URLMelvoFenHP);
+                    System.Diagnostics.Process.Start(Properties.Resources.URLMediaNaviHP);
                     break;
                 case "MenuUserRegHP":
                     System.Diagnostics.Process.Start(Properties.Resources.URLUserRegHP);
@@ -859,8 +859,8 @@ namespace FennoTo
 											 GetKeyState((int)System.Windows.Forms.Keys.LShiftKey)));
 		if (b_clear)
 		{
-			Settings.Default.IsFirst = true;
-			Settings.Default.Save();
+			Properties.Settings.Default.IsFirst = true;
+			Properties.Settings.Default.Save();
 			MessageBox.Show("アプリの起動履歴をクリアしました。");
 		}
 		

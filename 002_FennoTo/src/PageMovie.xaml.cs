@@ -8,7 +8,6 @@ using JalsaLia;
 using FennoTo.Controls;
 using FennoTo.DataItem;
 using System.Windows.Resources;
-using FennoTo.ViewModels;
 using FennoTo;
 
 namespace FennoTo

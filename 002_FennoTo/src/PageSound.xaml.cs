@@ -10,7 +10,6 @@ using JalsaLia;
 using FennoTo.Controls;
 using FennoTo.DataItem;
 using System.Windows.Resources;
-using FennoTo.ViewModels;
 using FennoTo;
 
 namespace FennoTo
@@ -20,27 +19,29 @@ namespace FennoTo
     /// </summary>
     public partial class PageSound : System.Windows.Controls.Page
     {
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
         public PageSound()
         {
-            InitializeComponent();
-            ContentManager.LoadFileName(ThumbnailList, ContentManager.ContentKind.Sound);
+            this.InitializeComponent();
+            ContentManager.Content.LoadSoundInfo(this.ThumbnailList);
         }
 
+        /// <summary>
+        /// リストボックスでダブルクリックされた時の挙動を行います
+        /// </summary>
+        /// <param name="sender">オブジェクト</param>
+        /// <param name="e">イベントの引数</param>
         private void ThumbnailList_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            if ((sender as ListBox).SelectedItem == null)
-                return;
-
-            MediaPlayerAudio viewer = new MediaPlayerAudio();
-
-            ContentItem item = (sender as ListBox).SelectedItem != null ?
-                ((sender as ListBox).SelectedItem as 
-                FennoTo.Controls.SoundRenderer).Item : null;
-
-            ContentManager.Content.LoadMediaData(viewer.MetPlayer, viewer.PrgProgress, item, () => { return viewer == null; });
-
-            viewer.Show();
-
+            if ((sender as ListBox).SelectedItem == null) { return; }
+            MediaPlayer player = new MediaPlayer();
+            player.Width = 400;
+            player.Height = 150;
+            var item = ((sender as ListBox).SelectedItem as Controls.ThumbnailRenderer).Item;
+            ContentManager.Content.LoadMediaData(player.MetPlayer, player.PrgProgress, item, () => player == null);
+            player.Show();
         }
 
         private void ThumbnailList_KeyDown(object sender, KeyEventArgs e)

@@ -77,7 +77,7 @@ namespace FennoTo.Classes
       {
         Key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\MELVOFEN,Inc.\\CaptMovie", false);
       }
-      progPath = Common.ReadStringDef(Key, "AppPath", progPath);
+      progPath = License.Common.ReadStringDef(Key, "AppPath", progPath);
       return progPath;
     }
 
