@@ -12,10 +12,10 @@ namespace FennoTo {
 		{
 			InitializeComponent();
 
-			var uri = new Uri(ConnectionManager.Connection.CurrentConnection.Url);
+			var uri = new Uri(connection.Url);
 
 			LblDeviceName.Text = connection.Name;
-			LblConnectionInfo.Text = string.Format("{0}：{1}\n{2}：{3}\n{4}：{5}", Properties.Resources.IPアドレス, uri.Host, Properties.Resources.ポート番号, uri.Port, Properties.Resources.合言葉, ConnectionManager.Connection.CurrentConnection.Password);
+			LblConnectionInfo.Text = string.Format("{0}：{1}\n{2}：{3}\n{4}：{5}", Properties.Resources.IPアドレス, uri.Host, Properties.Resources.ポート番号, uri.Port, Properties.Resources.合言葉, connection.Password);
 
 			_connection = connection;
 		}

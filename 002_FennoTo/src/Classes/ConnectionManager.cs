@@ -33,15 +33,19 @@ namespace FennoTo.Classes
             {
                 if (_Instance == null)
                 {
-                    _Instance = new ConnectionManager();
+                    _Instance = Load();
 
-                    //前回使用したコネクション
-                    Connection item = new Connection(FennoTo.Classes.Connection.Kind.exist);
-                    item.Url = AppInfoManager.Params.CaltaLiaURL;
-                    item.Password = AppInfoManager.Params.CaltaLiaPassword;
-                    item.Name = AppInfoManager.Params.CaltaLiaURL;
-                    item.Selected = true;
-                    _Instance.Connections.Add(item);
+                    //前回使用したコネクション（保存済みの同じ接続があればそれを選ぶ）
+                    Connection item = _Instance.Connections.FirstOrDefault(x => x.IsExist && x.Url == AppInfoManager.Params.CaltaLiaURL && x.Password == AppInfoManager.Params.CaltaLiaPassword);
+                    if (item == null)
+                    {
+                        item = new Connection(FennoTo.Classes.Connection.Kind.exist);
+                        item.Url = AppInfoManager.Params.CaltaLiaURL;
+                        item.Password = AppInfoManager.Params.CaltaLiaPassword;
+                        item.Name = AppInfoManager.Params.CaltaLiaURL;
+                        _Instance.Connections.Insert(0, item);
+                    }
+                    _Instance.CurrentConnection = item;
 
                     //設定画面（編集項目）
                     if (!_Instance.Connections.Where(x => x.IsEdit).Any())
@@ -212,7 +216,7 @@ namespace FennoTo.Classes
                     }
                     try
                     {
-                        Uri relativeUri = new Uri(String.Format("{0}/?action=pinger&password={1}", Connection.CurrentConnection.Url, Connection.CurrentConnection.Password));
+                        Uri relativeUri = new Uri(String.Format("{0}/?action=pinger&password={1}", connection.Url, connection.Password));
                         HttpWebRequest req = (HttpWebRequest)WebRequest.Create(relativeUri);
                         req.Timeout = maxSecound / 10;
                         using (WebResponse res = req.GetResponse())
@@ -262,8 +266,31 @@ namespace FennoTo.Classes
             }    
         }
 
+        /// <summary>
+        /// connection.xml から接続一覧を読み込む。無い・読めない場合は空の一覧。
+        /// </summary>
+        private static ConnectionManager Load()
+        {
+            try
+            {
+                using (FileStream fs = new FileStream(XmlFilePath, FileMode.Open))
+                {
+                    return (ConnectionManager)new XmlSerializer(typeof(ConnectionManager)).Deserialize(fs);
+                }
+            }
+            catch
+            {
+                return new ConnectionManager();
+            }
+        }
+
         public void Save()
         {
+            Directory.CreateDirectory(App.LocalUserAppDataPath);
+            using (FileStream fs = new FileStream(XmlFilePath, FileMode.Create))
+            {
+                new XmlSerializer(typeof(ConnectionManager)).Serialize(fs, this);
+            }
         }
     }
 }
