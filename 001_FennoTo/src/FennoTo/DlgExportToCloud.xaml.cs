@@ -16,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using JalsaLia.WPF;
+using GroupItem = FennoTo.Classes.GroupItem;
 
 namespace FennoTo
 {
@@ -344,7 +345,7 @@ namespace FennoTo
 
         private void TabCloud_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            Cursor oldcursor = Cursor;
+            System.Windows.Input.Cursor oldcursor = Cursor;
             Cursor = System.Windows.Input.Cursors.Wait;
             string tabname = (TabCloud.SelectedItem as TabItem).Name;
             switch (tabname)
@@ -386,7 +387,7 @@ namespace FennoTo
         private void Window_Closed(object sender, EventArgs e)
         {
             // 一時ファイル削除
-            Common.IgnoreError(() =>
+            JalsaLia.Common.IgnoreError(() =>
             {
                 foreach (var file in _FilePaths)
                 {

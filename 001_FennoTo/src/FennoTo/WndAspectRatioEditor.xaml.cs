@@ -6,12 +6,11 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using JalsaLia;
-using JalsaLia.Csv;
 using JalsaLia.WPF;
 using FennoTo.Classes;
 using FennoTo.Properties;
 
-using FennoTo.Classes.ParameterManager;
+using static FennoTo.Classes.ParameterManager;
 
 namespace FennoTo
 {

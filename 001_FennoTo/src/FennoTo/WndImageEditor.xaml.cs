@@ -533,7 +533,7 @@ namespace FennoTo
             if (_ForScan)
             {
                 // Only scan mode started a push request, so only scan mode cancels it.
-                CaltaLiaUtils.SendPushCancel(this);
+                CaltaLiaUtils.SendPushCancel(this, null, null);
             }
             // Saving here persists the paper size and DPI indexes written back by the two-way
             // bindings, along with any custom size values.
@@ -1078,7 +1078,7 @@ namespace FennoTo
                         // Choosing retry in the failure dialog schedules another attempt 100 ms
                         // later through the timer, instead of calling ConnectToCamera recursively
                         // from inside the callback.
-                        if(dlgFailure.ResultAction == DlgConnectingFailed.FailureAction.Rerty)
+                        if(dlgFailure.ResultAction == DlgConnectingFailed.Action.Retry)
                         {
                             _Timer.Start();
                         }

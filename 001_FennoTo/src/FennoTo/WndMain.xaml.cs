@@ -534,7 +534,7 @@ namespace FennoTo
 
             if (exportAbled)
             {
-                if ((ExportFormat)e.Parameter == ExportFormat.JPG)
+                if ((ExportFormat)e.Parameter == ExportFormat.Image)
                 {
                     using (System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog())
                     {
@@ -933,7 +933,7 @@ namespace FennoTo
 
         private void CmdShowMelvoFenHP_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            Process.Start(Properties.Resources.URLMelvoFenHP);
+            Process.Start(Properties.Resources.URLMediaNaviHP);
         }
 
         private void CmdShowUserRegHP_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -6,11 +6,7 @@ using JalsaLia;
 using JalsaLia.WPF;
 using FennoTo.Classes;
 using FennoTo.Properties;
-using JalsaLia.HttpUtils;
 using System.Windows.Controls.Primitives;
-using JalsaLia.Csv;
-using JalsaLia.Logger;
-using FennoTo.Classes.ParameterManager;
 
 namespace FennoTo
 {

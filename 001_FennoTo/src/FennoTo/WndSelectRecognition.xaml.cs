@@ -7,9 +7,7 @@ using System.Windows.Input;
 using JalsaLia;
 using JalsaLia.WPF;
 using FennoTo.Classes;
-using JalsaLia.HttpUtils;
 using FennoTo.Properties;
-using JalsaLia.Csv;
 using JalsaLia.Draw;
 
 

@@ -167,7 +167,7 @@ namespace FennoTo
             // event goes out while the stored flag is on.
             if (Properties.Settings.Default.GAEnabled != this.RdoAnalyticsOn.IsChecked)
             {
-                string pageTitle = Common.GetLabelAttr(this);
+                string pageTitle = JalsaLia.Common.GetLabelAttr(this);
                 if (Properties.Settings.Default.GAEnabled)
                     GoogleAnalyticsApi.TrackEvent(pageTitle, "Google Analyticsへ送信", "しない", pageTitle);
                 Properties.Settings.Default.GAEnabled = (this.RdoAnalyticsOn.IsChecked == true);

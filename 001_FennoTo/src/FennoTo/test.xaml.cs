@@ -2,13 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using JalsaLia;
-using JalsaLia.Csv;
 using JalsaLia.Draw;
-using JalsaLia.HttpUtils;
 using JalsaLia.WPF;
 using FennoTo.Classes;
 using FennoTo.Properties;
-using FennoTo.Classes.ParameterManager;
 
 namespace FennoTo
 {

@@ -453,7 +453,7 @@ namespace JalsaLia
         /// </summary>
         /// <param name="inFile"></param>
         /// <returns></returns>
-        public static string ValidFilePath(string inFile)
+        public static string ValidFilePath(this string inFile)
         {
             //オリジナルファイル名
             string ret = inFile;
@@ -651,7 +651,7 @@ namespace JalsaLia
         /// </summary>
         /// <param name="inString"></param>
         /// <returns></returns>
-        public static bool IsEmptyString(string inString)
+        public static bool IsEmptyString(this string inString)
         {
             return (inString == null || inString.Length == 0);
         }

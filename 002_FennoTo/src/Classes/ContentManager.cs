@@ -835,6 +835,8 @@ namespace FennoTo.Classes
             wc.UploadFileAsync(uri, "POST", file);
             wc.UploadFileCompleted += (sender, e) =>
             {
+                // 次のファイルがあれば DoUpload が再び立てる
+                Uploading = false;
                 if (e.Error != null)
                 {
                     MessageBox.Show(Properties.Resources.接続が切れました, Properties.Resources.アップロード);

@@ -331,6 +331,16 @@ namespace FennoTo.Properties {
         }
         
         /// <summary>
+        ///   System.Drawing.Bitmap 型のローカライズされたリソースを検索します。
+        /// </summary>
+        public static System.Drawing.Bitmap Protected {
+            get {
+                object obj = ResourceManager.GetObject("Protected", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
         ///   OK のローカライズされた文字列を検索します。
         /// </summary>
         public static string OK {
@@ -775,6 +785,16 @@ namespace FennoTo.Properties {
         public static System.Drawing.Bitmap Sound {
             get {
                 object obj = ResourceManager.GetObject("Sound", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   System.Drawing.Bitmap 型のローカライズされたリソースを検索します。
+        /// </summary>
+        public static System.Drawing.Bitmap Wait {
+            get {
+                object obj = ResourceManager.GetObject("Wait", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }

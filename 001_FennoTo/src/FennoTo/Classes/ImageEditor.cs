@@ -14,15 +14,12 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using FennoTo.Properties;
-using CSEnterprise;
-using CSEnterprise.Debug;
-using CSEnterprise.Windows;
 using System.Threading.Tasks;
 using JalsaLia.Draw;
 using System.Windows.Media;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;
-using ParameterManager;
+using static FennoTo.Classes.ParameterManager;
 using System.ComponentModel;
 
 namespace FennoTo.Classes {

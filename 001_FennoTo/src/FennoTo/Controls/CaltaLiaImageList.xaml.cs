@@ -124,7 +124,7 @@ namespace FennoTo.Controls
                 {
                     DlgConnectingFailed dlg = new DlgConnectingFailed();
                     dlg.ShowDialog(Application.Current.MainWindow);
-                    if (dlg.ResultAction == DlgConnectingFailed.Action.RETRY )
+                    if (dlg.ResultAction == DlgConnectingFailed.Action.Retry )
                     {
                         _Timer.Start();
                     }

@@ -7,7 +7,6 @@ using JalsaLia;
 using System.Windows.Input;
 using FennoTo.Classes;
 using System.Collections.Generic;
-using ListboxSandboxApp.Views;
 using GroupItem = FennoTo.Classes.GroupItem;
 
 namespace FennoTo.Controls
@@ -17,9 +16,6 @@ namespace FennoTo.Controls
     /// </summary>
     public partial class ItemListView : UserControl
     {
-        //ドラッグ相手
-        private InsertionAdorner _insertionAdorner;
-
         //開始地点
         private Point? startddpoint;
 

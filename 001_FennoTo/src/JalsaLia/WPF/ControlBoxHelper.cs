@@ -4,6 +4,18 @@ using System.Windows.Interop;
 
 namespace JalsaLia.WPF
 {
+	/// <summary>
+	/// ウィンドウのタイトルバーに出すボタン
+	/// </summary>
+	[Flags]
+	public enum ControlBoxes
+	{
+		None = 0,
+		Minimize = 1,
+		Maximize = 2,
+		Control = 4,
+	}
+
 	public class ControlBoxHelper
 	{
 		public static void SetControlBoxes(DependencyObject dp, ControlBoxes value)

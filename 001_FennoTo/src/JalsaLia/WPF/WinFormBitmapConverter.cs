@@ -11,7 +11,7 @@ using System.IO;
 using Win = System.Windows;
 using WinM = System.Windows.Media;
 using WinMI = System.Windows.Media.Imaging;
-using Draw =  System.Drawing;
+using Drawing = System.Drawing;
 
 namespace JalsaLia.WPF
 {
@@ -19,7 +19,7 @@ namespace JalsaLia.WPF
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            Draw.Bitmap img = value as Draw.Bitmap;
+            Drawing.Bitmap img = value as Drawing.Bitmap;
             if (img == null) { return null; }
 
             try
