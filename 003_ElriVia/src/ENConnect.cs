@@ -286,7 +286,7 @@ namespace ElriVia
 
                 //現在時刻をタイムスタンプとして作成者/修正者としてセット
                 DateTime baseTime = new DateTime(1970, 1, 1);
-                TimeSpan diftime = System.DateTime.Now - baseTime;
+                TimeSpan diftime = System.DateTime.UtcNow - baseTime;
                 note.Created = (long)diftime.TotalMilliseconds;
                 note.Updated = note.Created;
 
