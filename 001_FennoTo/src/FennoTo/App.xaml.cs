@@ -54,6 +54,9 @@ namespace FennoTo
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            // 解析の送信はユーザー設定に従う
+            JalsaLia.GoogleAnalyticsApi.Enabled = FennoTo.Properties.Settings.Default.GAEnabled;
+
             //起動パラメータ
             AppInfoManager.Params.LoadStartupArg(e.Args);
 

@@ -1362,7 +1362,7 @@ namespace FennoTo
         {
             if (AppInfoManager.Params.Mode_SCAN)
             {
-                CmdShowImageEditerForScan.Execute(null, null);
+                CmdShowImageEditerForScan.Execute(null, this);
                 return;
             }
         }

@@ -172,6 +172,7 @@ namespace FennoTo
                     GoogleAnalyticsApi.TrackEvent(pageTitle, "Google Analyticsへ送信", "しない", pageTitle);
                 Properties.Settings.Default.GAEnabled = (this.RdoAnalyticsOn.IsChecked == true);
                 Properties.Settings.Default.Save();
+                GoogleAnalyticsApi.Enabled = Properties.Settings.Default.GAEnabled;
                 if (Properties.Settings.Default.GAEnabled)
                     GoogleAnalyticsApi.TrackEvent(pageTitle, "Google Analyticsへ送信", "する", pageTitle);
             }

@@ -246,9 +246,10 @@ namespace FennoTo.Classes
 
         /// <summary>
         /// モード（スキャンのみ・再編集付）
+        /// The start switches are static, so they survive Refresh, which drops the instance.
         /// </summary>
-        private bool _Mode_SCAN;
-        private bool _Mode_REV;
+        private static bool _Mode_SCAN;
+        private static bool _Mode_REV;
 
         /// <summary>
         /// Index into ParameterManager.Params.PaperSize; 0 unless LoadStartupArg accepts a /PPRSIZE
@@ -287,11 +288,11 @@ namespace FennoTo.Classes
         /// <summary>
         /// デフォルト読取用紙設定
         /// </summary>
-        private int _Default_PPRSIZE;
+        private static int _Default_PPRSIZE;
         /// <summary>
         /// デフォルト読取パラメータ
         /// </summary>
-        private int _Default_RPARAM;
+        private static int _Default_RPARAM;
         /// <summary>
         /// XmlSerializableセクションここまで（以下、通常のメソッドやプロパティ定義）
         /// </summary>
@@ -358,8 +359,8 @@ namespace FennoTo.Classes
         /// </summary>
         public static void Refresh()
         {
-            // Does not save: changes to the current instance are lost unless Save ran first, and
-            // code still holding the old instance keeps using it.
+            // Does not save: changes to the current instance are lost unless Save ran first (the
+            // start switches stay), and code still holding the old instance keeps using it.
             _Instance = null;
         }
         #endregion
