@@ -354,7 +354,8 @@ namespace FennoTo
                     this.InitDropbox();
                     break;
                 case "TabEvernote":
-                    this.InitEvernote();
+                    // 後で実行: 既定のタブはコンストラクタで選ばれ、未表示のこの画面は認証ダイアログの Owner になれない
+                    Dispatcher.BeginInvoke(new Action(this.InitEvernote));
                     break;
             }
             if (Properties.Settings.Default.DefaultExportCloud != TabCloud.SelectedIndex && TabCloud.SelectedIndex >= 0)

@@ -379,12 +379,8 @@ namespace FennoTo.Classes
         /// <param name="fileId">ダウンロードするコンテンツのID</param>
         public static void DownloadImage(string fileId, Action<string> complateCallback, Action failedCallback, Action<DownloadProgressChangedEventArgs> progressCallback)
         {
-            // 中断完了
-            if (_AbortDownload)
-            {
-                failedCallback();
-                _AbortDownload = false;
-            }
+            // 前のダウンロード画面が閉じたときの中断要求を持ち越さない (DownloadImageList と同じ)
+            _AbortDownload = false;
 
             // ダウンロード開始
             using (var wc = new WebClient())
