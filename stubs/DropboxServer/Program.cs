@@ -182,7 +182,9 @@ namespace DropboxServer
 				|| !_Codes.TryGetValue(form["code"], out redirect) || redirect != (form["redirect_uri"] ?? ""))
 				throw new ApiError(400, "invalid_grant/");
 			_Codes.Remove(form["code"]);
-			var token = Guid.NewGuid().ToString("N");
+			// Shaped as Dropbox's tokens are (not Base64), so the client's DecryptString of a saved
+			// token throws and the token is used as it is.
+			var token = "sl." + Guid.NewGuid().ToString("N");
 			_Tokens.Add(token);
 			Send(ctx, 200, "application/json", JsonConvert.SerializeObject(new
 			{

@@ -366,7 +366,9 @@ namespace EvernoteServer
                 return;
             }
             _requestTokens.Remove(token);
-            string access = NewSecret();
+            // Shaped as Evernote's tokens are (not Base64), so the client's DecryptString of a saved
+            // token throws and the token is used as it is.
+            string access = "S=" + _shard + ":U=1:A=" + NewSecret();
             _tokens.Add(access);
             File.AppendAllLines(Path.Combine(_folder, "tokens.txt"), new[] { access });
             string noteStoreUrl = "http://" + ctx.Request.Url.Authority + "/edam/note/" + _shard;

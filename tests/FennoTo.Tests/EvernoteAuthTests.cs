@@ -2,14 +2,13 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Web;
 using OAuth;
 using Xunit;
 
 namespace FennoTo.Tests
 {
-    // EvernoteAuth's OAuth 1.0a sign-in (signed through OAuthBase) against the stand-in Evernote
-    // server: request token, the authorize page sending the browser on to the callback, access token.
+    // EvernoteAuth's OAuth 1.0a requests, signed through OAuthBase, refused by the stand-in Evernote
+    // server when the signature or the verifier is wrong (CloudTests signs in through them).
     public class EvernoteAuthTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "evernote-" + Guid.NewGuid().ToString("N"));
@@ -38,37 +37,6 @@ namespace FennoTo.Tests
         private EvernoteAuth NewAuth(string secret = "secret")
         {
             return new EvernoteAuth { ConsumerKey = "key", ConsumerSecret = secret, EdamBaseUrl = _baseUrl };
-        }
-
-        // What the sign-in dialog's browser does: open the authorize link and stop at the callback.
-        private static Uri FollowToCallback(string link)
-        {
-            var req = (HttpWebRequest)WebRequest.Create(link);
-            req.AllowAutoRedirect = false;
-            using (var res = (HttpWebResponse)req.GetResponse())
-            {
-                return new Uri(res.Headers["Location"]);
-            }
-        }
-
-        [Fact]
-        public void SignInGivesAnAccessTokenThatTheServiceAccepts()
-        {
-            var auth = NewAuth();
-            string link = auth.AuthorizationLinkGet();
-            Assert.StartsWith(_baseUrl + "/OAuth.action?oauth_token=", link);
-            string requestToken = auth.Token;
-            Assert.NotEmpty(auth.TokenSecret);
-
-            Uri callback = FollowToCallback(link);
-            Assert.StartsWith(auth.CallbackUrl, callback.AbsoluteUri);
-            string verifier = HttpUtility.ParseQueryString(callback.Query)["oauth_verifier"];
-
-            auth.AccessTokenGet(verifier);
-            Assert.NotEqual(requestToken, auth.Token);
-
-            var connect = new ElriVia.ENConnect { ClientName = "FennoTo.Tests", ConsumerKey = "key", ConsumerSecret = "secret", AuthenticationToken = auth.Token, EdamBaseUrl = _baseUrl };
-            Assert.True(connect.VerifyUser());
         }
 
         [Fact]
