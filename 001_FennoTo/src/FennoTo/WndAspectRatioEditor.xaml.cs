@@ -46,6 +46,10 @@ namespace FennoTo
 
             SldAspectRatio.Minimum = Settings.Default.AspectRatioMinValue;
             SldAspectRatio.Maximum = Settings.Default.AspectRatioMaxValue;
+
+            // PaperSize_TextChanged reads both boxes, so they start from the stored custom size.
+            TxtHeight.Text = Settings.Default.CustomPaperHeight.ToString();
+            TxtWidth.Text = Settings.Default.CustomPaperWidth.ToString();
         }
 
         /// <summary>
@@ -147,6 +151,10 @@ namespace FennoTo
             ParamPaperSize lastEditablePaperSize = ParameterManager.Params.PaperSize.Last();
             lastEditablePaperSize.Height = TxtHeight.TxtValue.Text.ToDoubleDef(0);
             lastEditablePaperSize.Width = TxtWidth.TxtValue.Text.ToDoubleDef(0);
+            // ParameterManager.Params refills the last entry from the settings on every read (the
+            // Ratio setter at OK reads it), so the typed size goes there too.
+            Settings.Default.CustomPaperHeight = lastEditablePaperSize.Height;
+            Settings.Default.CustomPaperWidth = lastEditablePaperSize.Width;
             _ExtractObjectCandidate.PaperSize = lastEditablePaperSize;
             CmbPaperSize.SelectedIndex = CmbPaperSize.Items.Count - 1;
             SetExtractImage();

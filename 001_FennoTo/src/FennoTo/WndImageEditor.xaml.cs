@@ -111,6 +111,10 @@ namespace FennoTo
             dpiBinding.Source = Properties.Settings.Default;
             CmbOutputDip.SetBinding(ComboBox.SelectedIndexProperty, dpiBinding);
 
+            //任意サイズ: PaperSize_TextChanged reads both boxes, so they start from the stored size
+            TxtHeight.Text = Properties.Settings.Default.CustomPaperHeight.ToString();
+            TxtWidth.Text = Properties.Settings.Default.CustomPaperWidth.ToString();
+
             //ボタンの状態
             Binding selectedBinding = new Binding("DrawObjectSelected");
             // Source = this makes these bindings read the CLR properties below, so they change
@@ -628,10 +632,10 @@ namespace FennoTo
             // 図形描画モード
             if (AddDrawObject)
             {
-                // Positions use e.GetPosition(null), which is relative to the window, and MoveTo
-                // and HitTest receive the same kind of point.
+                // Positions are taken relative to CvsDisplay, the panel the shapes live on, and
+                // MoveTo and HitTest receive the same kind of point.
                 _TargetObject = new ExtractObject();
-                _TargetObject.DrawStart(e.GetPosition(null));
+                _TargetObject.DrawStart(e.GetPosition(CvsDisplay));
                 _ExtractObjects.Add(_TargetObject);
                 _TargetObject.AddTo(CvsDisplay);
                 // The mode falls back to selection, so each press of the add button draws exactly
@@ -648,7 +652,7 @@ namespace FennoTo
                 // is deselected. With overlapping shapes the earlier one wins, and clicking empty
                 // space deselects everything.
                 if ((_TargetObject == null) &&
-                    (o.HitTest(e.GetPosition(null)))
+                    (o.HitTest(e.GetPosition(CvsDisplay)))
                     )
                 {
                     // 図形を捕捉していない状態で、カーソル上に図形がある
@@ -686,7 +690,7 @@ namespace FennoTo
             if (_TargetObject != null)
             {
                 // 図形移動/描画
-                _TargetObject.MoveTo(e.GetPosition(null));                
+                _TargetObject.MoveTo(e.GetPosition(CvsDisplay));                
             }
             else
             {
@@ -695,7 +699,7 @@ namespace FennoTo
                 // Without a capture, the cursor only shows whether a shape lies under the pointer.
                 foreach (ExtractObject o in _ExtractObjects)
                 {
-                    if (o.HitTest(e.GetPosition(null)))
+                    if (o.HitTest(e.GetPosition(CvsDisplay)))
                     {
                         isHit = true;
                         break;
@@ -732,7 +736,9 @@ namespace FennoTo
             {
                 _TargetObject.DrawFinish();
                 // A finished shape, whether newly drawn or moved, takes the paper size currently
-                // shown in the combo.
+                // shown in the combo; the fresh size first makes a moved shape recompute its
+                // targets, which the setter skips for the same paper.
+                _TargetObject.PaperSize = new ParamPaperSize();
                 _TargetObject.PaperSize = CmbPaperSize.SelectedItem as ParamPaperSize;
             }
             _TargetObject = null; // 図形Fix
@@ -1190,6 +1196,10 @@ namespace FennoTo
             paperSize.Height = TxtHeight.TxtValue.Text.ToDoubleDef(0);
             paperSize.Width = TxtWidth.TxtValue.Text.ToDoubleDef(0);
             targetObjects.ForEach(x => x.PaperSize = paperSize);
+            // ParameterManager.Params refills the last entry from these settings on every read
+            // (the combo switch below reads it), so they take the new size first.
+            Properties.Settings.Default.CustomPaperHeight = paperSize.Height;
+            Properties.Settings.Default.CustomPaperWidth = paperSize.Width;
 
             //操作アイテムの切替
             CmbPaperSize.SelectedIndex = CmbPaperSize.Items.Count - 1;
@@ -1198,8 +1208,6 @@ namespace FennoTo
             SetExtractImage();
 
             //変更された直前のデータをセーブ
-            Properties.Settings.Default.CustomPaperHeight = paperSize.Height;
-            Properties.Settings.Default.CustomPaperWidth = paperSize.Width;
             Properties.Settings.Default.Save();
         }
 
