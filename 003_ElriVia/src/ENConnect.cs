@@ -16,8 +16,8 @@ namespace ElriVia
 {
     public class ENConnect
     {
-        private static string[] gTargetExt = new [] { ".gif", ".png", ".bmp", ".jpg", ".pdf" };
-        private static string[] gMime = new [] { "image/gif", "image/png", "image/bmp", "image/jpeg", "application/pdf" };
+        private static string[] gTargetExt = new [] { ".gif", ".png", ".bmp", ".jpg", ".pdf", ".jpeg" };
+        private static string[] gMime = new [] { "image/gif", "image/png", "image/bmp", "image/jpeg", "application/pdf", "image/jpeg" };
 
         public string ConsumerKey { get; set; }
         public string ConsumerSecret { get; set; }

@@ -143,7 +143,7 @@ namespace ElriVia.Tests
         public void SendNote_StoresTheImageAndItsEnmlInTheChosenNotebook()
         {
             string travel = NotebookGuid("Travel");
-            string file = Sample("photo.JPG", 50000);
+            string file = Sample("photo.JPEG", 50000);
             byte[] sent = File.ReadAllBytes(file);
             string hash = Md5(sent);
 
