@@ -24,8 +24,9 @@ namespace WIA
 		public ImageFile ShowAcquireImage(WiaDeviceType DeviceType, WiaImageIntent Intent, WiaImageBias Bias,
 			string FormatID, bool AlwaysSelectDevice, bool UseCommonUI, bool CancelError)
 		{
-			var sample = ConfigurationManager.AppSettings["WiaSampleImage"]
-				?? Environment.GetEnvironmentVariable("WIA_SAMPLE_IMAGE");
+			var sample = ConfigurationManager.AppSettings["WiaSampleImage"];
+			if (string.IsNullOrEmpty(sample))
+				sample = Environment.GetEnvironmentVariable("WIA_SAMPLE_IMAGE");
 			if (string.IsNullOrEmpty(sample))
 				throw new COMException("No WIA device is connected.", unchecked((int)0x80210015));
 			return new ImageFile(File.ReadAllBytes(sample), Path.GetExtension(sample).TrimStart('.'));

@@ -55,7 +55,7 @@ namespace FennoTo
             {
                 foreach (ImageItem item in ContentsManager.Contents.SelectedItemsWithGroupMember)
                 {
-                    string tmp_path = Path.Combine(tempfolder, Path.GetFileName(item.ExportFileName));
+                    string tmp_path = Path.Combine(tempfolder, Path.GetFileName(item.ExportFileName)).ValidFilePath();
                     File.Copy(item.FilePath, tmp_path, true);
                     _FilePaths.Add(tmp_path);
                 }

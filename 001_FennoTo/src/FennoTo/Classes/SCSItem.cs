@@ -1,7 +1,7 @@
 /*
  * Holds one picture's record: metadata persisted through XML serialization, plus screen-only state
  * marked XmlIgnore. INotifyPropertyChanged lets WPF bindings refresh the comment, place, kind,
- * tags, insert-line brush and thumbnail; the other setters raise nothing. Thumbnail is never
+ * tags, protect flag, insert-line brush and thumbnail; the other setters raise nothing. Thumbnail is never
  * stored. It is rebuilt from ThumbnailFilePath on every read, or replaced by a placeholder when
  * Protected. CategoryIcon reads the shared ContentsManager state, so its result depends on which
  * category is currently shown.
@@ -271,8 +271,8 @@ namespace FennoTo.Classes
             set
             {
                 _Protected = value;
-                // Raises Thumbnail because the Thumbnail getter branches on this flag; bindings on
-                // Protected itself are not notified.
+                // Raises Thumbnail too, because the Thumbnail getter branches on this flag.
+                OnPropertyChanged("Protected");
                 OnPropertyChanged("Thumbnail");
             }
         }
