@@ -77,9 +77,12 @@ namespace ElriVia
 
             if (ValidParameters())
             {
-                UserStore.Client userStore = this.GetStandardUserStore();
-                //API利用をチェックする
-                canUseAPI = userStore.checkVersion(this.ClientName, Evernote.EDAM.UserStore.Constants.EDAM_VERSION_MAJOR, Evernote.EDAM.UserStore.Constants.EDAM_VERSION_MINOR);
+                Common.IgnoreError(() =>
+                {
+                    UserStore.Client userStore = this.GetStandardUserStore();
+                    //API利用をチェックする
+                    canUseAPI = userStore.checkVersion(this.ClientName, Evernote.EDAM.UserStore.Constants.EDAM_VERSION_MAJOR, Evernote.EDAM.UserStore.Constants.EDAM_VERSION_MINOR);
+                });
             }
 
             return canUseAPI;

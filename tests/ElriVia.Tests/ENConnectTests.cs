@@ -186,6 +186,18 @@ namespace ElriVia.Tests
         }
 
         [Fact]
+        public void ServerUnreachable_FalseAndEmptyInsteadOfThrowing()
+        {
+            ENConnect con = Connect();
+            _server.Stop();
+
+            Assert.False(con.CanUseAPI());
+            string defaultGuid;
+            Assert.Empty(con.GetNoteList(out defaultGuid));
+            Assert.False(con.SendNote(Sample("photo.png", 1000), "Kyoto", "", "", "ElriVia.Tests", ""));
+        }
+
+        [Fact]
         public void SendNote_WrongToken_FalseAndNothingStored()
         {
             string file = Sample("photo.png", 1000);
