@@ -88,7 +88,8 @@ namespace FennoTo
             // サムネイルを作成
             _ThumbPath = Path.Combine(tempfolder, System.DateTime.Now.Ticks.ToString()).ValidFilePath();
             GroupItem.MakeGroupThumbnail(ContentsManager.Contents.SelectedItemsWithGroupMember, _ThumbPath, false);
-            _PreviewImage = new BitmapImage(new Uri(_ThumbPath));
+            // Read at once (OnLoad), so the file is not held open and Window_Closed can delete it.
+            _PreviewImage = BitmapFrame.Create(new Uri(_ThumbPath), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
 
             this.SendingMode(false);
             TabCloud.SelectedIndex = Properties.Settings.Default.DefaultExportCloud;
@@ -261,7 +262,8 @@ namespace FennoTo
 
             this.SendingMode(true);
 
-            bool success = false;
+            // Stays true only while every note is sent.
+            bool success = true;
             string notebookGuid = "";
             string title = TxtTitleEN.Text;
             string note = TxtPostscriptEN.Text;
@@ -270,21 +272,29 @@ namespace FennoTo
                 notebookGuid = ((KeyValuePair<string, string>)CmbNotebookListEN.SelectedItem).Key;
             }
 
-            await Task.Run(() =>
+            try
             {
-                if (_ExportFormat == ExportFormat.Pdf)
+                await Task.Run(() =>
                 {
-                    ContentsManager.Contents.ExportToFolderSelectedItems(_FilePaths[0], ExportFormat.Pdf, null);
-                }
-                foreach (string file_path in _FilePaths)
-                {
-                    success = _ENConnection.SendNote(
-                        file_path, title, note,
-                        "", "想イデジタル",
-                        notebookGuid
-                        );
-                }
-            });
+                    if (_ExportFormat == ExportFormat.Pdf)
+                    {
+                        ContentsManager.Contents.ExportToFolderSelectedItems(_FilePaths[0], ExportFormat.Pdf, null);
+                    }
+                    foreach (string file_path in _FilePaths)
+                    {
+                        success &= _ENConnection.SendNote(
+                            file_path, title, note,
+                            "", "想イデジタル",
+                            notebookGuid
+                            );
+                    }
+                });
+            }
+            catch
+            {
+                // The PDF could not be made: reported as a failed send below.
+                success = false;
+            }
 
             this.SendingMode(false);
 
@@ -303,32 +313,42 @@ namespace FennoTo
         {
             this.SendingMode(true);
 
-            bool success = false;
+            // Stays true only while every file is sent.
+            bool success = true;
 
             string path = LblFolder.Tag + "/";
 
-            await Task.Run(async () =>
+            try
             {
-                if (_ExportFormat == ExportFormat.Pdf)
+                await Task.Run(async () =>
                 {
-                    ContentsManager.Contents.ExportToFolderSelectedItems(_FilePaths[0], ExportFormat.Pdf, null);
-                }
-                foreach (string file_path in _FilePaths)
-                {
-                    using (FileStream fs = new FileStream(file_path, FileMode.Open))
+                    if (_ExportFormat == ExportFormat.Pdf)
                     {
-                        try
+                        ContentsManager.Contents.ExportToFolderSelectedItems(_FilePaths[0], ExportFormat.Pdf, null);
+                    }
+                    foreach (string file_path in _FilePaths)
+                    {
+                        using (FileStream fs = new FileStream(file_path, FileMode.Open))
                         {
-                            await _DropboxClient.Files.UploadAsync(path + Path.GetFileName(file_path), Dropbox.Api.Files.WriteMode.Overwrite.Instance, body: fs);
-                            success = true;
-                        }
-                        catch (Exception ex)
-                        {
-                            string msg = ex.Message;
+                            try
+                            {
+                                await _DropboxClient.Files.UploadAsync(path + Path.GetFileName(file_path), Dropbox.Api.Files.WriteMode.Overwrite.Instance, body: fs);
+                            }
+                            catch (Exception ex)
+                            {
+                                string msg = ex.Message;
+                                success = false;
+                            }
                         }
                     }
-                }
-            });
+                });
+            }
+            catch
+            {
+                // The PDF could not be made or a file could not be opened: reported as a failed
+                // send below.
+                success = false;
+            }
 
             this.SendingMode(false);
 

@@ -226,9 +226,10 @@ namespace FennoTo
 					{
 						var file0 = Path.Combine(ContentsManager.GetTemporaryFolderPath(), Path.GetFileName(filePath.Replace("/", @"\")));
 						byte[] _fileData = await download.GetContentAsByteArrayAsync();
-						var stream = File.Create(file0, _fileData.Length);
-						stream.Write(_fileData, 0, _fileData.Length);
-						stream.Close();
+						using (var stream = File.Create(file0, _fileData.Length))
+						{
+							stream.Write(_fileData, 0, _fileData.Length);
+						}
 						ContentsManager.Contents.LoadContetnsData(new string[] { file0 });
 					}
 				}

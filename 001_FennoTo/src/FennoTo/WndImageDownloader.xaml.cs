@@ -98,7 +98,9 @@ namespace FennoTo
             {
                 // ダウンロード完了
                 _SavedFilePath = savedFile;
-                if (this.IsActive == true)
+                // Still shown, even behind another application's window; a closed dialog takes
+                // no result.
+                if (this.IsVisible)
                 {
                     this.DialogResult = true;
                 }
@@ -107,7 +109,7 @@ namespace FennoTo
             {
                 // ダウンロード失敗
                 _SavedFilePath = "";
-                if (this.IsActive == true)
+                if (this.IsVisible)
                 {
                     MessageBox.Show("ダウンロードが失敗しました。", "ダウンロード");
                     this.DialogResult = false;

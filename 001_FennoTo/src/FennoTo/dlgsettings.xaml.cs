@@ -149,9 +149,9 @@ namespace FennoTo
                 MessageBox.Show(Properties.Resources.正しいURLを入力してください, Properties.Resources.接続先設定);
                 return;
             }
-            // The pattern needs at least one character and allows only ASCII letters or digits, so
-            // an empty keyword or "ab-12" is rejected.
-            if (!System.Text.RegularExpressions.Regex.IsMatch(TxtPassword.Text, @"^[a-zA-Z0-9]+$"))
+            // The pattern needs one to ten characters and allows only ASCII letters or digits, so
+            // an empty keyword, "ab-12" or an eleven-character one is rejected.
+            if (!System.Text.RegularExpressions.Regex.IsMatch(TxtPassword.Text, @"^[a-zA-Z0-9]{1,10}$"))
             {
                 TabSetting.SelectedIndex = 0;
                 MessageBox.Show(Properties.Resources.合言葉は10桁以内の英数字で入力してください, Properties.Resources.接続先設定);

@@ -117,7 +117,8 @@ namespace JalsaLia
             {
                 var x = inValue as Nullable<int>;
                 if (x.HasValue) return x.Value;
-                if (inValue.GetType().IsEnum) { return (int)inValue; }
+                // Convert takes an enum of any underlying type; an unboxing cast takes only int.
+                if (inValue.GetType().IsEnum) { return Convert.ToInt32(inValue); }
                 int ret;
                 if (int.TryParse(inValue.ToString(), out ret)) return ret;
             }

@@ -316,8 +316,8 @@ namespace FennoTo.Classes
                 {
                     string paramName = values[0].ToUpper();
                     // The range checks below read ParameterManager.Params at this point; e.g. with
-                    // three paper sizes, /PPRSIZE:2 stores 2 while /PPRSIZE:3 leaves the default
-                    // unchanged.
+                    // three paper sizes, /PPRSIZE:2 stores 2 while /PPRSIZE:3 or /PPRSIZE:-1 leaves
+                    // the default unchanged.
                     string paramValue = values[1].ToUpper();
 
                     //モード
@@ -328,11 +328,11 @@ namespace FennoTo.Classes
                     { _Mode_REV = paramValue == "Y" || paramValue == "YES"; }
 
                     //用紙設定
-                    if (paramName == "/PPRSIZE" && ParameterManager.Params.PaperSize.Count > paramValue.ToIntDef(0))
+                    if (paramName == "/PPRSIZE" && paramValue.ToIntDef(0) >= 0 && ParameterManager.Params.PaperSize.Count > paramValue.ToIntDef(0))
                     { _Default_PPRSIZE = paramValue.ToIntDef(0); }
 
                     //読取パラメータ
-                    if (paramName == "/RPARAM" && ParameterManager.Params.Recognize.Count > paramValue.ToIntDef(0))
+                    if (paramName == "/RPARAM" && paramValue.ToIntDef(0) >= 0 && ParameterManager.Params.Recognize.Count > paramValue.ToIntDef(0))
                     { _Default_RPARAM = paramValue.ToIntDef(0); }
                 }
             }

@@ -248,11 +248,12 @@ namespace FennoTo.Classes
         {
             if (_NowPolling) { return; }
 
+            // Set before the thread starts, so a second call right after this one returns above.
+            _NowPolling = true;
+
             Thread thread = new Thread(new ThreadStart(() =>
             {
                 bool loading = false;
-
-                _NowPolling = true;
 
                 while (_EnabledQueueRequest)
                 {
@@ -327,7 +328,6 @@ namespace FennoTo.Classes
             {
                 wc.Encoding = System.Text.Encoding.UTF8;
                 var uri = new Uri(string.Format("{0}/?action=getQueueImage&password={1}", AppInfoManager.Params.CaltaLiaURL, AppInfoManager.Params.CaltaLiaPassword));
-                wc.DownloadDataAsync(uri);
                 wc.DownloadDataCompleted += new DownloadDataCompletedEventHandler
                 (
                     /* Completed */
@@ -370,6 +370,8 @@ namespace FennoTo.Classes
                         progressCallback(e);
                     })
                 );
+                // Started once the handlers are attached, so a quick answer is not missed.
+                wc.DownloadDataAsync(uri);
             }
         }
 
@@ -387,7 +389,6 @@ namespace FennoTo.Classes
             {
                 wc.Encoding = System.Text.Encoding.UTF8;
                 var uri = new Uri(string.Format("{0}/?action=getcontent&kind=Image&contentid={1}&password={2}", AppInfoManager.Params.CaltaLiaURL, fileId, AppInfoManager.Params.CaltaLiaPassword));
-                wc.DownloadDataAsync(uri);
                 wc.DownloadDataCompleted += new DownloadDataCompletedEventHandler
                 (
                     /* Completed */
@@ -430,6 +431,8 @@ namespace FennoTo.Classes
                         progressCallback(e);
                     })
                 );
+                // Started once the handlers are attached, so a quick answer is not missed.
+                wc.DownloadDataAsync(uri);
             }
         }
 
@@ -467,7 +470,6 @@ namespace FennoTo.Classes
                 wc.Headers["content-type"] = "application/x-www-form-urlencoded";
                 wc.Encoding = System.Text.Encoding.UTF8;
 
-                wc.DownloadStringAsync(uri);
                 wc.DownloadStringCompleted += new DownloadStringCompletedEventHandler
                 (
                     /* Completed */
@@ -479,7 +481,17 @@ namespace FennoTo.Classes
                             return;
                         }
 
-                        XElement xel = XElement.Parse(e.Result);
+                        // An answer that is not XML is a failure, not a crash of this handler.
+                        XElement xel;
+                        try
+                        {
+                            xel = XElement.Parse(e.Result);
+                        }
+                        catch (System.Xml.XmlException)
+                        {
+                            failedCallback();
+                            return;
+                        }
                         if (xel != null)
                         {
                             if (!xel.Elements("error").Any())
@@ -507,6 +519,8 @@ namespace FennoTo.Classes
                         }
                     })
                 );
+                // Started once the handlers are attached, so a quick answer is not missed.
+                wc.DownloadStringAsync(uri);
             }
         }
         #endregion
@@ -544,7 +558,9 @@ namespace FennoTo.Classes
             string filePath;
             // ファイル名取得
             {
-                string fileName = wc.ResponseHeaders["Content-Disposition"]; // ex. attachment;filename=A3.bmp
+                // ex. attachment;filename=A3.bmp; with no header the name is empty, nothing is
+                // saved and "" is returned.
+                string fileName = wc.ResponseHeaders["Content-Disposition"] ?? "";
                 fileName = fileName.Replace("attachment;filename=", "");
                 fileName = Uri.UnescapeDataString(fileName);
                 // フォルダ部分を除いたファイル名のみを使用する

@@ -121,7 +121,8 @@ namespace FennoTo.Classes
 						catch
 						{
 							// Unlike the missing-file branch, InitPassword is not called here, so
-							// EffectDepth and DefaultThreshold stay empty.
+							// EffectDepth and DefaultThreshold stay empty, and _AtFirst stays true, so
+							// Save keeps the unreadable entries in the backup.
 							_Instance = new ContentsManager();
 						}
 					}
@@ -328,11 +329,13 @@ namespace FennoTo.Classes
 					// constructor throw, and the catch then returns the original path.
 					int imgW = (int)(bitmap.Width  * resize_rate);
 					int imgH = (int)(bitmap.Height * resize_rate);
-					Bitmap resizeImage = new Bitmap(imgW, imgH);
-					Graphics g = Graphics.FromImage(resizeImage);
-					g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Bicubic;
-					g.DrawImage(bitmap, 0, 0, imgW, imgH);
-					resizeImage.Save(desPath, System.Drawing.Imaging.ImageFormat.Jpeg);
+					using (Bitmap resizeImage = new Bitmap(imgW, imgH))
+					using (Graphics g = Graphics.FromImage(resizeImage))
+					{
+						g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Bicubic;
+						g.DrawImage(bitmap, 0, 0, imgW, imgH);
+						resizeImage.Save(desPath, System.Drawing.Imaging.ImageFormat.Jpeg);
+					}
 				}
 			}
 			catch
@@ -749,14 +752,16 @@ namespace FennoTo.Classes
 
 		/// <summary>
 		/// Copies the current file to the backup path first and ignores any failure there, then
-		/// truncates and rewrites the file. FileMode.Truncate needs the file to exist, which
-		/// Contents ensures on a first run.
+		/// truncates and rewrites the file. When the file did not load at start, the copy is made
+		/// only while there is no backup yet, so the unreadable entries it held stay in the backup
+		/// instead of being overwritten by the next save. FileMode.Truncate needs the file to
+		/// exist, which Contents ensures on a first run.
 		/// </summary>
 		public void Save()
 		{
 			try
 			{
-				File.Copy(App.ContentsInfoFilePath, App.ContentsInfoBackupPath, true);
+				if (!_AtFirst || !File.Exists(App.ContentsInfoBackupPath)) File.Copy(App.ContentsInfoFilePath, App.ContentsInfoBackupPath, true);
 			}
 			catch { }
 			var xmlSer = new XmlSerializer(typeof(ContentsManager));

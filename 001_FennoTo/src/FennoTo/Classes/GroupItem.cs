@@ -104,6 +104,9 @@ namespace FennoTo.Classes
                                 k = 110;
                             }
                             graph.DrawImage(src, i * 10, i * 10, k, k);
+                            // Each bitmap is a new one (the resource getter makes a copy too), so it
+                            // is released here and the thumbnail file is not left locked.
+                            src.Dispose();
                             graph.DrawRectangle(Pens.LightGray, i * 10, i * 10, k - 1, k - 1);
 
                             i++;

@@ -61,8 +61,11 @@ namespace FennoTo.Classes {
 
         //編集器の初期化
         public void InitImageEditor() {
-            // Clears the working image and the queue but leaves _CurrentActualIplImage as it was;
+            // Releases both images of the last scan and clears the working image and the queue;
+            // _CurrentActualIplImage keeps the released image until the next load replaces it.
             // MoveNext calls this when no further item is left.
+            if (_CurrentIplImage != null) _CurrentIplImage.Dispose();
+            if (_CurrentActualIplImage != null) _CurrentActualIplImage.Dispose();
             _CurrentIplImage = null;
             _TargetItems = new List<ImageItem>();
             _RecognizedObjectCandidates = new List<RecognizedObject>();
@@ -131,7 +134,9 @@ namespace FennoTo.Classes {
         //認識品を実寸返却用に切り替え
         public void SwitchActualMode(List<ExtractObject> objs,ParameterManager.ParamPaperSize page) {
             // From here on GetPerspectiveImage and GetRecognizedImage sample the full-size scan
-            // instead of the shrunk copy, and CoordinateManager is pointed at the same image.
+            // instead of the shrunk copy, which is released, and CoordinateManager is pointed at
+            // the same image.
+            if (_CurrentIplImage != _CurrentActualIplImage) _CurrentIplImage.Dispose();
             _CurrentIplImage = _CurrentActualIplImage;
             CoordinateManager.Coordinate.SourceImage = _CurrentActualIplImage;
             objs.ForEach(x => {
@@ -189,6 +194,9 @@ namespace FennoTo.Classes {
                 lock (this._TargetItems) {
                     this._TargetItems.RemoveAt(0);
                 }
+                // The previous scan's images are released before the next file is loaded.
+                this._CurrentIplImage.Dispose();
+                this._CurrentActualIplImage.Dispose();
                 this._CurrentActualIplImage = Cv.LoadImage(this._TargetItems[0].FilePath);
                 // Goes through the property setter, which also clears the recognition candidates
                 // of the previous scan.
@@ -246,9 +254,10 @@ namespace FennoTo.Classes {
             bool _ret = this.CurrentItem.RotateImage(rotate);
             if (_ret) {
                 // After the item reports success both copies are reloaded from its FilePath and
-                // the working copy is shrunk again.
+                // the working copy is shrunk again; the setter also drops the candidates found on
+                // the unrotated image.
                 _CurrentActualIplImage = Cv.LoadImage(this.CurrentItem.FilePath);
-                _CurrentIplImage = GetResizeImage(_CurrentActualIplImage,Settings.Default.ProcessingImageSize);
+                this.CurrentIplImage = GetResizeImage(_CurrentActualIplImage,Settings.Default.ProcessingImageSize);
                 OnPropertyChanged("TargetItems");
             }
             return _ret;
@@ -364,7 +373,8 @@ namespace FennoTo.Classes {
             }
             #region 認識処理
             // The passes run on a pool thread and the method returns straight away; nothing awaits
-            // the task.
+            // the task. Their candidates go only to the list this run started with.
+            List<RecognizedObject> _candidates = this._RecognizedObjectCandidates;
             Task.Run(()=> {
                 int _i = 0, _total = Params.Recognize.Count;
                 bool _abort = false;
@@ -376,16 +386,19 @@ namespace FennoTo.Classes {
                     // the UI thread has done them.
                     var conts = this.GetRecognizedPoints(item.Threshold, item.AjustedAccuracy, reverse, out _bmp);
                     owner.Dispatcher.Invoke(new Action(() => {
-                        // If the editor was reset meanwhile, this pass's result is dropped and no
-                        // progress is reported.
-                        if (this._CurrentIplImage == null) {
+                        // If the editor was reset, moved to the next item, rotated or cleared its
+                        // candidates meanwhile, this pass's result is dropped and no progress is
+                        // reported.
+                        if (this._CurrentIplImage == null || this._RecognizedObjectCandidates != _candidates) {
                             return;
                         }
 
                         RecognizedObject candidate = new RecognizedObject();
                         candidate.OriginalImageHeight = this._CurrentIplImage.Height;
                         candidate.OriginalImageWidth = this._CurrentIplImage.Width;
-                        candidate.Image = GetResizeImage(_bmp, 180).ToBitmapSource();
+                        using (IplImage _thumbnail = GetResizeImage(_bmp, 180)) {
+                            candidate.Image = _thumbnail.ToBitmapSource();
+                        }
                         candidate.Caption = item.Caption;
                         candidate.DrawObjects = this.MakeDrawObjects(conts);
                         this._RecognizedObjectCandidates.Add(candidate);
@@ -399,6 +412,7 @@ namespace FennoTo.Classes {
                             _abort = true;
                         }
                     }));
+                    if (_bmp != null) _bmp.Dispose();
                 }
                 owner.Dispatcher.Invoke(new Action(() => {
                     // The completion callback fires only while the owner window is active.
@@ -428,7 +442,10 @@ namespace FennoTo.Classes {
                 // is swallowed, leaving resultImage null and the contour list empty or partial.
                 _bmp = GetGrayImage(this._CurrentIplImage);
                 _bmp = GetBinarizeImage(_bmp, threshold, reverse);
-                _bmp = GetExtractOutline(this._CurrentIplImage, _bmp, accuracy, out _ret);
+                // The binary image is released once its contours are traced.
+                using (IplImage _binary = _bmp) {
+                    _bmp = GetExtractOutline(this._CurrentIplImage, _binary, accuracy, out _ret);
+                }
                 // The thumbnail is capped at 180 pixels on its longer side.
                 resultImage = GetResizeImage(_bmp, 180);
             } catch {
@@ -466,8 +483,9 @@ namespace FennoTo.Classes {
         private IplImage GetBinarizeImage(IplImage src, int threshold, bool reverse) {
             IplImage _dest = new IplImage(src.Size, BitDepth.U8, 1);
             try {
-                // _dest now refers to src, so the threshold and optional inversion overwrite the
-                // input in place and that same image is returned.
+                // _dest now refers to src (its own buffer is released), so the threshold and
+                // optional inversion overwrite the input in place and that same image is returned.
+                _dest.Dispose();
                 _dest = src;
                 // Levels above threshold become 255 and the rest 0: with threshold 128, a level of
                 // 129 turns white and 128 turns black. reverse then swaps white and black.

@@ -105,8 +105,10 @@ namespace FennoTo.Classes
             {
                 try
                 {
-                    using (FileStream reader = new FileStream(FilePath,
-                        FileMode.Open, FileAccess.Read, FileShare.Read))
+                    // GDI+ reads the image from its stream until it is saved, so the stream stays
+                    // open past Save; it holds the file's bytes, so the file itself is free to be
+                    // overwritten.
+                    using (MemoryStream reader = new MemoryStream(File.ReadAllBytes(FilePath)))
                     {
 
                         image = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(reader);
@@ -121,8 +123,8 @@ namespace FennoTo.Classes
                                 break;
                         }
                         image.RotateFlip(type);
+                        image.Save(FilePath);
                     }
-                    image.Save(FilePath);
                 }
                 catch
                 {

@@ -41,9 +41,9 @@ namespace FennoTo.Classes
 
         public SCSItem()
         {
-            // hh is the 12-hour clock, so an item created at 15:04:05 gets a title ending in
-            // 030405.
-            _Title = System.DateTime.Now.ToString("yyyyMMddhhmmss");
+            // HH is the 24-hour clock, so an item created at 15:04:05 gets a title ending in
+            // 150405.
+            _Title = System.DateTime.Now.ToString("yyyyMMddHHmmss");
             _Thumbnail = null;
             _InfoComment = string.Empty;
             _InfoDatetime = "";

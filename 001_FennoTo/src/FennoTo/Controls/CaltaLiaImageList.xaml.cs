@@ -111,8 +111,10 @@ namespace FennoTo.Controls
 
                 _CurrentPage = 1;
                 // For example, 12 paths give ceil(12 / 5) = 3 pages. With no paths _TotalPage is
-                // 0, and SetThumbnailImage(1) returns at once, leaving the existing DataContext in
-                // place.
+                // 0, and SetThumbnailImage(1) returns at once, so the thumbnails and page of an
+                // earlier load are cleared here first.
+                DataContext = _ThumbnailList;
+                LblPage.Content = string.Empty;
                 _TotalPage = (int)Math.Ceiling(_ThumbnailList.Count / (double)MAX_PAGE_ITEMCOUNT);
                 SetThumbnailImage(1);
                 SetDisplay(true);

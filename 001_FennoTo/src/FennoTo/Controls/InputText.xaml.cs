@@ -61,10 +61,12 @@ namespace FennoTo.Controls
 
         private void TxtText_KeyDown(object sender, KeyEventArgs e)
         {
-            // Enter only hides the box; copying to the block is left to the lost-focus handler.
+            // Enter hides the box and copies the text to the block, since collapsing the box does
+            // not always raise the lost-focus handler.
             if (e.Key == Key.Return)
             {
                 TxtText.Visibility = Visibility.Collapsed;
+                TbkText.Text = TxtText.Text;
             }
         }
 

@@ -171,7 +171,7 @@ namespace FennoTo.Controls
                 Utils.DoAfterCheckPassword(item.Protected, () =>
                 {
                     OnGroupPreviewOpen(null);
-                    LstGroupPreview.ItemsSource = ContentsManager.Contents.AllItems.Where(x => x is ImageItem && x.GroupId == item.GroupId);
+                    LstGroupPreview.ItemsSource = ContentsManager.Contents.AllItems.Where(x => x is ImageItem && x.GroupId == item.GroupId && !x.Deleted);
                     GrdGroupPreview.Visibility = Visibility.Visible;
                 });
             }

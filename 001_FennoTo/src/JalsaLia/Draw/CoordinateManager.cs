@@ -122,11 +122,13 @@ namespace JalsaLia.Draw
         /// <returns>変換後の座標</returns>
         public WinPoint DisplayPoint2ImagePoint(WinPoint displayPoint)
         {
-            Matrix mtx = GetLocalMatrixFromImage(_ImageHeight, _ImageWidth, _TargetControl);
-            // The inverse maps panel points back to pixels; in the example above, (0,50) returns
-            // to (0,0).
-            mtx.Invert();
-            return TransformPoint(displayPoint, mtx);
+            using (Matrix mtx = GetLocalMatrixFromImage(_ImageHeight, _ImageWidth, _TargetControl))
+            {
+                // The inverse maps panel points back to pixels; in the example above, (0,50)
+                // returns to (0,0).
+                mtx.Invert();
+                return TransformPoint(displayPoint, mtx);
+            }
         }
 
         /// <summary>
@@ -136,8 +138,10 @@ namespace JalsaLia.Draw
         /// <returns>変換後の座標</returns>
         public WinPoint ImagePoint2DisplayPoint(WinPoint imagePoint)
         {
-            Matrix mtx = GetLocalMatrixFromImage(_ImageHeight, _ImageWidth, _TargetControl);
-            return TransformPoint(imagePoint, mtx);
+            using (Matrix mtx = GetLocalMatrixFromImage(_ImageHeight, _ImageWidth, _TargetControl))
+            {
+                return TransformPoint(imagePoint, mtx);
+            }
         }
 
         /// <summary>
@@ -147,8 +151,10 @@ namespace JalsaLia.Draw
         /// <returns>変換後の座標</returns>
         public static WinPoint ImagePoint2DisplayPoint(int imageHeight, int imageWidth, WinControls.Panel dispTarget, WinPoint imagePoint)
         {
-            Matrix mtx = GetLocalMatrixFromImage(imageHeight, imageWidth, dispTarget);
-            return TransformPoint(imagePoint, mtx);
+            using (Matrix mtx = GetLocalMatrixFromImage(imageHeight, imageWidth, dispTarget))
+            {
+                return TransformPoint(imagePoint, mtx);
+            }
         }
     }
 }

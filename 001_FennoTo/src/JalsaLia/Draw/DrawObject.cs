@@ -452,12 +452,13 @@ namespace JalsaLia.Draw
 
             // Hit-tests the whole panel, so the topmost visual wins. Another region's polygon is a
             // miss, and its handle is a Rectangle not in this list, which gives -1, also a miss.
+            // A point where no visual is hit gives no result, a miss as well.
             HitTestResult hitRes = VisualTreeHelper.HitTest(_TargeDisplay, tPoint);
-            if (hitRes.VisualHit.Equals(dPoints))
+            if (hitRes != null && hitRes.VisualHit.Equals(dPoints))
             {
                 isHit = true;
             }
-            else if (hitRes.VisualHit is Rectangle)
+            else if (hitRes != null && hitRes.VisualHit is Rectangle)
             {
                 grabPointIndex = handles.IndexOf((Rectangle)hitRes.VisualHit);
                 if (grabPointIndex >= 0)

@@ -62,7 +62,9 @@ namespace JalsaLia.WPF
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return string.Join("、", (value as IEnumerable<string>).ToArray());
+            // A value that is not a string list, such as null before the data context is set,
+            // shows as an empty string.
+            return string.Join("、", (value as IEnumerable<string> ?? new string[0]).ToArray());
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
