@@ -415,8 +415,9 @@ namespace FennoTo.Classes {
                     if (_bmp != null) _bmp.Dispose();
                 }
                 owner.Dispatcher.Invoke(new Action(() => {
-                    // The completion callback fires only while the owner window is active.
-                    if (owner.IsActive) {
+                    // The completion callback fires while the owner window is shown, also behind
+                    // another application's window, and not once it is closed.
+                    if (owner.IsVisible) {
                         completeCallback(); 
                     }
                 }));
