@@ -51,6 +51,7 @@ namespace FennoTo
           ShowWindow(process.MainWindowHandle, SW_SHOWNORMAL);
           SetForegroundWindow(process.MainWindowHandle);
           Shutdown();
+          return;
         }
       }
 
@@ -74,6 +75,7 @@ namespace FennoTo
                         , MessageBoxImage.Hand);
 
         Shutdown();
+        return;
       }
       //初回起動のアップグレード
       if (!global::FennoTo.Properties.Settings.Default.IsUpgrade)

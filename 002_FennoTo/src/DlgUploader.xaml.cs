@@ -72,7 +72,11 @@ namespace FennoTo
                 var dlg = new DlgIgnorFile(ngFiles);
                 dlg.Owner = this;
                 dlg.ShowDialog();
-                if (DialogResult == false) return;
+                if (dlg.DialogResult == false)
+                {
+                    DropArea.AllowDrop = true;
+                    return;
+                }
 
                 if (dlg.ResultAction == DlgIgnorFile.Action.Continue)
                 {
@@ -127,6 +131,7 @@ namespace FennoTo
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
+            ComponentDispatcher.ThreadIdle -= new EventHandler(ComponentDispatcher_ThreadIdle);
             ContentManager.Content.AbortUpload();
         }
 

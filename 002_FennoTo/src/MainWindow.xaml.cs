@@ -128,6 +128,8 @@ namespace FennoTo
                 }
             }));
             th.Start();
+            // 終了時に強制終了されるため削除の完了を待つ
+            th.Join();
         }
         /// <summary>
         /// ダミータイマーによる定期制御

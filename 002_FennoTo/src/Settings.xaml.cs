@@ -37,7 +37,7 @@ namespace FennoTo
             EditConnection dialog = new EditConnection(conn);
             dialog.Owner = this;
             dialog.ShowDialog();
-            _DialogResult = dialog.Result == EditConnection.EditResult.CurrentChanged;
+            _DialogResult |= dialog.Result == EditConnection.EditResult.CurrentChanged;
         }
 
         private void BtnDelete_Click(object sender, RoutedEventArgs e)

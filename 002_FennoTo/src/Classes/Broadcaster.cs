@@ -16,6 +16,9 @@ namespace FennoTo.Classes
     {
         static bool _AbortBroadcast;
 
+        // 実行中のブロードキャストのソケット（中止で閉じ、ポートを空ける）
+        static UdpClient _Udp;
+
         public static void SendUDP(string password, Action<string> callback)
         {
             int UdpPort = Properties.Settings.Default.UdpPort;
@@ -25,6 +28,7 @@ namespace FennoTo.Classes
             udp.EnableBroadcast = true;
             udp.Client.SendTimeout = 1000;
             udp.Client.ReceiveTimeout = 1000;
+            _Udp = udp;
 
             //送信データを作成
             Encoding enc = Encoding.UTF8;
@@ -44,7 +48,8 @@ namespace FennoTo.Classes
                 //送受信処理
                 do
                 {
-                    if (_AbortBroadcast)
+                    // 中止後に新しいブロードキャストが始まっていれば、こちらは中止されている
+                    if (_AbortBroadcast || _Udp != udp)
                     {
                         //ブロードキャスト中止
                         callback.Invoke(null);
@@ -105,6 +110,10 @@ namespace FennoTo.Classes
         public static void AbortBroadcast()
         {
             _AbortBroadcast = true;
+            if (_Udp != null)
+            {
+                _Udp.Close();
+            }
         }
 
         /// <summary>
@@ -125,6 +134,8 @@ namespace FennoTo.Classes
                 // ネットワークアドプタ名を取得（ログ用）
                 ada_names.Add(mo["Name"]);
             }
+            moc.Dispose();
+            mc.Dispose();
             //ネットワークアドプタ設定情報取得
             mc = new System.Management.ManagementClass("Win32_NetworkAdapterConfiguration");
             moc = mc.GetInstances();
@@ -156,6 +167,8 @@ namespace FennoTo.Classes
                     Pos += 1;
                 }
             }
+            moc.Dispose();
+            mc.Dispose();
             return retArray;
         }
     }

@@ -216,7 +216,7 @@ namespace FennoTo.Classes
                     }
                     try
                     {
-                        Uri relativeUri = new Uri(String.Format("{0}/?action=pinger&password={1}", connection.Url, connection.Password));
+                        Uri relativeUri = new Uri(String.Format("{0}/?action=pinger&password={1}", connection.Url, Uri.EscapeDataString(connection.Password)));
                         HttpWebRequest req = (HttpWebRequest)WebRequest.Create(relativeUri);
                         req.Timeout = maxSecound / 10;
                         using (WebResponse res = req.GetResponse())

@@ -216,9 +216,9 @@ namespace FennoTo.Classes
         }
 
         /// <summary>
-        /// 現状選択されているコンテンツの種類に応じたコンテンツ情報
+        /// 現状選択されているコンテンツの種類に応じたコンテンツ情報（一覧の取得前は空）
         /// </summary>
-        public List<ContentItem> CurrentContent { get { return _ContentItems[CurrentKind]; } }
+        public List<ContentItem> CurrentContent { get { return _ContentItems.ContainsKey(CurrentKind) ? _ContentItems[CurrentKind] : new List<ContentItem>(); } }
 
         /// <summary>
         /// ダウンロードファイルパス
@@ -376,7 +376,7 @@ namespace FennoTo.Classes
             CurrentKind = contentKind;
 
             WebClient wc = new WebClient();
-            var uri = new Uri(String.Format("{0}/?action=getlist&kind={1}&password={2}", ConnectionManager.Connection.CurrentConnection.Url, CurrentKind.ToString(), ConnectionManager.Connection.CurrentConnection.Password));
+            var uri = new Uri(String.Format("{0}/?action=getlist&kind={1}&password={2}", ConnectionManager.Connection.CurrentConnection.Url, CurrentKind.ToString(), Uri.EscapeDataString(ConnectionManager.Connection.CurrentConnection.Password)));
             wc.Headers["content-type"] = "application/x-www-form-urlencoded";
             wc.Encoding = System.Text.Encoding.UTF8;
             wc.DownloadStringAsync(uri, CurrentKind);
@@ -388,7 +388,15 @@ namespace FennoTo.Classes
                     return;
                 }
 
-                XElement res = XElement.Parse(e.Result);
+                // 一覧がXMLでない応答は接続切れと同じ扱い
+                XElement res = null;
+                try
+                {
+                    res = XElement.Parse(e.Result);
+                }
+                catch (System.Xml.XmlException)
+                {
+                }
                 if (res == null)
                 {
                     MessageBox.Show(Properties.Resources.接続が切れました, Properties.Resources.接続);
@@ -459,7 +467,7 @@ namespace FennoTo.Classes
                                                 , ConnectionManager.Connection.CurrentConnection.Url
                                                 , item.FileId
                                                 , contentKind.ToString()
-                                                , DateTime.Now.Ticks, ConnectionManager.Connection.CurrentConnection.Password));
+                                                , DateTime.Now.Ticks, Uri.EscapeDataString(ConnectionManager.Connection.CurrentConnection.Password)));
                 wc.DownloadDataAsync(uri);
                 wc.DownloadDataCompleted += (sender, e) =>
                 {
@@ -535,7 +543,7 @@ namespace FennoTo.Classes
             var uri = new Uri(String.Format("{0}/?action=getcontent&kind={1}&contentid={2}&password={3}"
                                                 , ConnectionManager.Connection.CurrentConnection.Url
                                                 , item.ContentKind.ToString()
-                                                , item.FileId, ConnectionManager.Connection.CurrentConnection.Password));
+                                                , item.FileId, Uri.EscapeDataString(ConnectionManager.Connection.CurrentConnection.Password)));
 
             webClient.DownloadDataAsync(uri);
             webClient.DownloadDataCompleted += (sender, e) =>
@@ -550,7 +558,8 @@ namespace FennoTo.Classes
                     return;
                 }
 
-                string fileName = (sender as WebClient).ResponseHeaders["Content-Disposition"];
+                // ヘッダが無い応答はファイル名が空になり、保存に失敗する
+                string fileName = (sender as WebClient).ResponseHeaders["Content-Disposition"] ?? "";
                 fileName = fileName.Replace(@"attachment;filename=", "");
                 fileName = Path.GetFileName(Uri.UnescapeDataString(fileName));
                 string filePath = Path.Combine(outputPath, fileName);
@@ -611,12 +620,18 @@ namespace FennoTo.Classes
                         item.CacheFile = filePath;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
                     if (File.Exists(filePath))
                     {
                         File.Delete(filePath);
                     }
+                    if (!WithoutMessage)
+                    {
+                        MessageBox.Show(ex.Message, Properties.Resources.ダウンロード);
+                    }
+                    completeCallback(false, ex.Message);
+                    return;
                 }
 
                 completeCallback(true, "");
@@ -829,7 +844,7 @@ namespace FennoTo.Classes
             var kind = ContentManager.GetContentKind(file).ToString();
             var uri = new Uri(string.Format("{0}/?action=uploadcontents&kind={1}&filename={2}&password={3}",
                                              ConnectionManager.Connection.CurrentConnection.Url,
-                                             kind, Uri.EscapeDataString(Path.GetFileName(file)), ConnectionManager.Connection.CurrentConnection.Password));
+                                             kind, Uri.EscapeDataString(Path.GetFileName(file)), Uri.EscapeDataString(ConnectionManager.Connection.CurrentConnection.Password)));
 
             var wc = new WebClient();
             wc.UploadFileAsync(uri, "POST", file);
@@ -839,7 +854,11 @@ namespace FennoTo.Classes
                 Uploading = false;
                 if (e.Error != null)
                 {
-                    MessageBox.Show(Properties.Resources.接続が切れました, Properties.Resources.アップロード);
+                    // 中止による取り消しでは接続切れを表示しない
+                    if (!e.Cancelled)
+                    {
+                        MessageBox.Show(Properties.Resources.接続が切れました, Properties.Resources.アップロード);
+                    }
                     return;
                 }
 
@@ -892,11 +911,12 @@ namespace FennoTo.Classes
         public void SetPreviewWindow(Window win)
         {
             _PreviewWindows.Add(win);
+            win.Closed += (s, e) => _PreviewWindows.Remove(win);
         }
 
         public void ClosePreviewWindows()
         {
-            foreach (var win in _PreviewWindows)
+            foreach (var win in _PreviewWindows.ToArray())
             {
                 try
                 {

@@ -78,6 +78,10 @@ namespace FennoTo.Classes
         Key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\MELVOFEN,Inc.\\CaptMovie", false);
       }
       progPath = License.Common.ReadStringDef(Key, "AppPath", progPath);
+      if (Key != null)
+      {
+        Key.Close();
+      }
       return progPath;
     }
 
@@ -223,12 +227,13 @@ namespace FennoTo.Classes
       string movieFile = DoDownloadMovie();
       if (File.Exists(movieFile))
       {
-        // ButtonMode is written before the tool starts. The main window is then hidden from the
-        // taskbar and minimised while the tool runs.
+        // ButtonMode is written to the tool's ini file beside it before the tool starts. The main
+        // window is then hidden from the taskbar and minimised while the tool runs.
+        _Ini = new IniFile(Path.Combine(Path.GetDirectoryName(captMoviePath), INI_FILE_NAME));
         _Ini["Setting", "ButtonMode"] = "1";
         Application.Current.MainWindow.ShowInTaskbar = false;
         Application.Current.MainWindow.WindowState = WindowState.Minimized;
-        using (Process proc = Process.Start(captMoviePath, this._TargetDir))
+        using (Process proc = Process.Start(captMoviePath, "\"" + this._TargetDir + "\""))
         {
           // Polls every millisecond until the tool has a main window or has exited, because the
           // drop needs a window to receive it.

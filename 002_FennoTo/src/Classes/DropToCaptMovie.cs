@@ -62,12 +62,16 @@ namespace FennoTo.Classes
       };
 
       Marshal.StructureToPtr(df, pDrop, true);
-      Marshal.Copy(buf, 0, new IntPtr(pDrop.ToInt32() + df.pFiles), buf.Length);
+      Marshal.Copy(buf, 0, IntPtr.Add(pDrop, (int)df.pFiles), buf.Length);
 
       IntPtr ptr = FindWindow("TfrmCaptMovie", null);
 
-      // PostMessage returns at once, without waiting for the tool to handle the drop.
-      PostMessage(ptr, WM_DROPFILES, pDrop, IntPtr.Zero);
+      // PostMessage returns at once, without waiting for the tool to handle the drop. A posted
+      // block is freed by the receiver; one that could not be posted is freed here.
+      if (!PostMessage(ptr, WM_DROPFILES, pDrop, IntPtr.Zero))
+      {
+        Marshal.FreeHGlobal(pDrop);
+      }
     }
 
   }

@@ -119,9 +119,10 @@ namespace JalsaLia
                     return valueInt.Value;
                 }
 
+                // Convert は int 以外を基にする列挙値も受ける (ボックス解除のキャストは int だけ)
                 if (inValue.GetType().IsEnum)
                 {
-                    return (int)inValue;
+                    return Convert.ToInt32(inValue);
                 }
 
                 int valueIntTry;

@@ -59,7 +59,14 @@ namespace JalsaLia
             string name = Enum.GetName(enumType, value);
             EnumLabelAttribute[] attrs = (EnumLabelAttribute[])enumType.GetField(name).GetCustomAttributes(typeof(EnumLabelAttribute), false);
 
-            return attrs[0].label;
+            if (attrs.Length > 0)
+            {
+                return attrs[0].label;
+            }
+            else
+            {
+                return "";
+            }
         }
 
         /// <summary>

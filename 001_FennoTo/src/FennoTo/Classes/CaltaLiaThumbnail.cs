@@ -22,7 +22,7 @@ namespace FennoTo.Classes
 
         public BitmapImage ThumbnailImage
         {
-            get { return new BitmapImage(new Uri(string.Format("{0}/?action=getthumbnail&imageid={1}&kind=Image&password={2}", AppInfoManager.Params.CaltaLiaURL, _FileId, AppInfoManager.Params.CaltaLiaPassword))); }
+            get { return new BitmapImage(new Uri(string.Format("{0}/?action=getthumbnail&imageid={1}&kind=Image&password={2}", AppInfoManager.Params.CaltaLiaURL, _FileId, Uri.EscapeDataString(AppInfoManager.Params.CaltaLiaPassword)))); }
         }
     }
 }

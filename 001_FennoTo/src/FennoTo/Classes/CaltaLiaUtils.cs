@@ -110,7 +110,7 @@ namespace FennoTo.Classes
                 {
                     try
                     {
-                        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(new Uri(string.Format("{0}/?action=pushrequest&password={1}&ipaddress={2}", AppInfoManager.Params.CaltaLiaURL, AppInfoManager.Params.CaltaLiaPassword, GetMyIpAddress())));
+                        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(new Uri(string.Format("{0}/?action=pushrequest&password={1}&ipaddress={2}", AppInfoManager.Params.CaltaLiaURL, Uri.EscapeDataString(AppInfoManager.Params.CaltaLiaPassword), GetMyIpAddress())));
                         req.Timeout = timeOut / 10;
 
                         using (WebResponse res = req.GetResponse())
@@ -181,7 +181,7 @@ namespace FennoTo.Classes
                 {
                     try
                     {
-                        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(new Uri(string.Format("{0}/?action=pushcancel&password={1}&ipaddress={2}", AppInfoManager.Params.CaltaLiaURL, AppInfoManager.Params.CaltaLiaPassword, GetMyIpAddress())));
+                        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(new Uri(string.Format("{0}/?action=pushcancel&password={1}&ipaddress={2}", AppInfoManager.Params.CaltaLiaURL, Uri.EscapeDataString(AppInfoManager.Params.CaltaLiaPassword), GetMyIpAddress())));
                         req.Timeout = timeOut / 10;
 
                         using (WebResponse res = req.GetResponse())
@@ -327,7 +327,7 @@ namespace FennoTo.Classes
             using (var wc = new WebClient())
             {
                 wc.Encoding = System.Text.Encoding.UTF8;
-                var uri = new Uri(string.Format("{0}/?action=getQueueImage&password={1}", AppInfoManager.Params.CaltaLiaURL, AppInfoManager.Params.CaltaLiaPassword));
+                var uri = new Uri(string.Format("{0}/?action=getQueueImage&password={1}", AppInfoManager.Params.CaltaLiaURL, Uri.EscapeDataString(AppInfoManager.Params.CaltaLiaPassword)));
                 wc.DownloadDataCompleted += new DownloadDataCompletedEventHandler
                 (
                     /* Completed */
@@ -388,7 +388,7 @@ namespace FennoTo.Classes
             using (var wc = new WebClient())
             {
                 wc.Encoding = System.Text.Encoding.UTF8;
-                var uri = new Uri(string.Format("{0}/?action=getcontent&kind=Image&contentid={1}&password={2}", AppInfoManager.Params.CaltaLiaURL, fileId, AppInfoManager.Params.CaltaLiaPassword));
+                var uri = new Uri(string.Format("{0}/?action=getcontent&kind=Image&contentid={1}&password={2}", AppInfoManager.Params.CaltaLiaURL, fileId, Uri.EscapeDataString(AppInfoManager.Params.CaltaLiaPassword)));
                 wc.DownloadDataCompleted += new DownloadDataCompletedEventHandler
                 (
                     /* Completed */
@@ -448,7 +448,7 @@ namespace FennoTo.Classes
                 {
                     using (var wc = new WebClient())
                     {
-                        var uri = new Uri(string.Format("{0}/?action=getthumbnail&kind=Image&imageid={1}&password={2}", AppInfoManager.Params.CaltaLiaURL, fileId, AppInfoManager.Params.CaltaLiaPassword));
+                        var uri = new Uri(string.Format("{0}/?action=getthumbnail&kind=Image&imageid={1}&password={2}", AppInfoManager.Params.CaltaLiaURL, fileId, Uri.EscapeDataString(AppInfoManager.Params.CaltaLiaPassword)));
                         wc.DownloadData(uri);
                     }
                 }
@@ -466,7 +466,7 @@ namespace FennoTo.Classes
             // ダウンロード開始
             using (var wc = new WebClient())
             {
-                var uri = new Uri(string.Format("{0}/?action=getlist&kind=Image&password={1}", AppInfoManager.Params.CaltaLiaURL, AppInfoManager.Params.CaltaLiaPassword));
+                var uri = new Uri(string.Format("{0}/?action=getlist&kind=Image&password={1}", AppInfoManager.Params.CaltaLiaURL, Uri.EscapeDataString(AppInfoManager.Params.CaltaLiaPassword)));
                 wc.Headers["content-type"] = "application/x-www-form-urlencoded";
                 wc.Encoding = System.Text.Encoding.UTF8;
 
