@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using OAuth;
 using Xunit;
 
@@ -11,16 +10,13 @@ namespace FennoTo.Tests
     // server when the signature or the verifier is wrong (CloudTests signs in through them).
     public class EvernoteAuthTests : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "evernote-" + Guid.NewGuid().ToString("N"));
+        private readonly string _folder = Cloud.NewFolder();
         private readonly string _baseUrl;
         private readonly EvernoteServer.Server _server;
 
         public EvernoteAuthTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = Cloud.FreePort();
             _server = new EvernoteServer.Server(new[] {
                 "--port", port.ToString(), "--folder", _folder, "--consumer-key", "key", "--consumer-secret", "secret",
                 "--user", "taro", "--default-notebook", "Photos" });
