@@ -40,7 +40,7 @@ namespace ElriVia
                 Common.IgnoreError(() =>
                 {
                     UserStore.Client userStore = this.GetStandardUserStore();
-                    User user = userStore.getUser(this.AuthenticationToken);
+                    userStore.getUser(this.AuthenticationToken);
                     //遠隔サーバとの通信検証を兼ねる
 
 
@@ -137,7 +137,7 @@ namespace ElriVia
             }
 
 
-            string defaultGuide = string.Empty;
+            string defaultGuid = string.Empty;
 
             Common.IgnoreError(() =>
             {
@@ -148,19 +148,19 @@ namespace ElriVia
                 //NoteStore作成
                 NoteStore.Client noteStoreClient = GetNoteStore(user);
                 //Notebooksを取得Listで帰ってくる
-                List<Notebook> notes = noteStoreClient.listNotebooks(this.AuthenticationToken);
-                foreach (Notebook n in notes)
+                List<Notebook> notebooks = noteStoreClient.listNotebooks(this.AuthenticationToken);
+                foreach (Notebook n in notebooks)
                 {
                     result.Add(n.Guid, n.Name);
                     if (n.DefaultNotebook)
                     {
-                        defaultGuide = n.Guid;
+                        defaultGuid = n.Guid;
                     }
                 }
 
             });
 
-            outDefaultGuid = defaultGuide;
+            outDefaultGuid = defaultGuid;
 
             return result;
 
@@ -213,9 +213,7 @@ namespace ElriVia
                 return result;
             }
 
-            bool canUseAPI = CanUseAPI();
-
-            if (!canUseAPI)
+            if (!CanUseAPI())
             {
                 return false;
              }
@@ -224,26 +222,21 @@ namespace ElriVia
 
             try
             {
-                string title = inTitle;
-                string memo = inMemo;
-
-                string authToken = this.AuthenticationToken;
-
                 User user = userStore.getUser(this.AuthenticationToken);
 
                
                 //NoteStore作成
                 NoteStore.Client noteStoreClient = GetNoteStore(user);
                 //Notebooksを取得Listで帰ってくる
-                List<Notebook> notes = noteStoreClient.listNotebooks(authToken);
-                Notebook targetNB = GetTargetNotebook(inNotebookGuid, notes);
+                List<Notebook> notebooks = noteStoreClient.listNotebooks(this.AuthenticationToken);
+                Notebook targetNB = GetTargetNotebook(inNotebookGuid, notebooks);
 
                 /* 画像処理特有のファイルデータ処理 */
                 byte[] bytes;
                 using (FileStream fs = File.OpenRead(file))
                 {
                     bytes = ReadFully(fs);
-                };
+                }
 
                 //画像ファイルの添付に必要なデータハッシュ値の作成
                 MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
@@ -258,8 +251,8 @@ namespace ElriVia
                 //Resource(添付リソース)検査
                 Resource resource = new Resource();
                 resource.Mime = "image/png";
-                var extPng = Path.GetExtension(file).ToLower();
-                var index = Array.IndexOf(gTargetExt, extPng);
+                var ext = Path.GetExtension(file).ToLower();
+                var index = Array.IndexOf(gTargetExt, ext);
 
                 if (index != -1)
                 {
@@ -270,7 +263,7 @@ namespace ElriVia
 
                 //Noteに記述するコンテンツをENMLに書式化する
                 XmlDocument doc = new XmlDocument();
-                XmlNode node = doc.CreateTextNode(memo); //XmlNodeはstringをHTMLエンコードしてくれる
+                XmlNode node = doc.CreateTextNode(inMemo); //XmlNodeはstringをHTMLエンコードしてくれる
                 string body = node.OuterXml.Replace("\r\n", "<br />").Replace("\n", "<br />");
                 //改行コードを<br />に置換。改行コード解読ができない受信システムが存在するため
 
@@ -284,7 +277,7 @@ namespace ElriVia
                 //ノート作成の為の構造体設定
                 Note note = new Note();
                 note.NotebookGuid = targetNB.Guid;
-                note.Title = title;
+                note.Title = inTitle;
                 note.Content = content;
 
                 //現在時刻をタイムスタンプとして作成者/修正者としてセット
@@ -306,7 +299,7 @@ namespace ElriVia
                 note.Resources.Add(resource);
 
                 //Noteを作成する(作成後のNoteが欲しいならば戻りをnote変数に入れること)
-                noteStoreClient.createNote(authToken, note);
+                noteStoreClient.createNote(this.AuthenticationToken, note);
 
                 result = true;
 
