@@ -141,11 +141,11 @@ namespace FennoTo
                 var en = OAuth.EvernoteAuth.StandardENConnect();
                 if (en.CanUseAPI() && en.VerifyUser())
                 {
-                    string syncstate;
-                    mEvernoteBooks = en.GetNoteList(out syncstate);
+                    string defaultGuid;
+                    mEvernoteBooks = en.GetNoteList(out defaultGuid);
                     if (mEvernoteBookGuid.IsEmptyString())
                     {
-                        mEvernoteBookGuid = syncstate;
+                        mEvernoteBookGuid = defaultGuid;
                     }
                 }
             }

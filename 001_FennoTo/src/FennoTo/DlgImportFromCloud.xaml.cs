@@ -224,13 +224,13 @@ namespace FennoTo
 				{
 					using (var download = await _DropboxClient.Files.DownloadAsync(filePath))
 					{
-						var file0 = Path.Combine(ContentsManager.GetTemporaryFolderPath(), Path.GetFileName(filePath.Replace("/", @"\")));
-						byte[] _fileData = await download.GetContentAsByteArrayAsync();
-						using (var stream = File.Create(file0, _fileData.Length))
+						var tempFilePath = Path.Combine(ContentsManager.GetTemporaryFolderPath(), Path.GetFileName(filePath.Replace("/", @"\")));
+						byte[] fileData = await download.GetContentAsByteArrayAsync();
+						using (var stream = File.Create(tempFilePath, fileData.Length))
 						{
-							stream.Write(_fileData, 0, _fileData.Length);
+							stream.Write(fileData, 0, fileData.Length);
 						}
-						ContentsManager.Contents.LoadContetnsData(new string[] { file0 });
+						ContentsManager.Contents.LoadContetnsData(new string[] { tempFilePath });
 					}
 				}
 				catch (Exception ex)

@@ -485,8 +485,8 @@ namespace FennoTo
             (e.Source as Button).ContextMenu.CustomPopupPlacementCallback = new System.Windows.Controls.Primitives.CustomPopupPlacementCallback((popupSize, targetSize, offset) =>
             {
                 var point1 = new Point(0, BtnExport.ActualHeight);
-                var condition = new System.Windows.Controls.Primitives.CustomPopupPlacement(point1, System.Windows.Controls.Primitives.PopupPrimaryAxis.Vertical);
-                return (new[] { condition }).ToArray();
+                var placement = new System.Windows.Controls.Primitives.CustomPopupPlacement(point1, System.Windows.Controls.Primitives.PopupPrimaryAxis.Vertical);
+                return (new[] { placement }).ToArray();
             });
             (e.Source as Button).ContextMenu.IsOpen = true;
         }
@@ -726,9 +726,9 @@ namespace FennoTo
                     return;
                 }
 
-                var message = MessageBox.Show("選択したグループを解除してもよろしいですか？\r\nグループに対して設定した名前や詳細情報（日付、コメント、タグ、場所、種類）などは破棄されます。", "グルーピングの解除", MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                var result = MessageBox.Show("選択したグループを解除してもよろしいですか？\r\nグループに対して設定した名前や詳細情報（日付、コメント、タグ、場所、種類）などは破棄されます。", "グルーピングの解除", MessageBoxButton.OKCancel, MessageBoxImage.Question);
 
-                if (message == MessageBoxResult.OK)
+                if (result == MessageBoxResult.OK)
                 {
                     Utils.DoAfterCheckPassword(item.Protected, () =>
                     {
