@@ -221,7 +221,7 @@ namespace FennoTo
                 // exception ends the handler without a message.
                 if (OAuth.EvernoteAuth.AuthToEvernote(this))
                 {
-                    UpdateEvernoteAutoInfo();
+                    UpdateEvernoteAuthInfo();
                     if (string.IsNullOrEmpty(Properties.Settings.Default.EvernoteToken))
                     {
                         MessageBox.Show(this, "Evernoteへのアクセスが拒否されました", "エラー");
@@ -236,7 +236,7 @@ namespace FennoTo
         /// <summary>
         /// Evernote認証情報の表示更新
         /// </summary>
-        private void UpdateEvernoteAutoInfo()
+        private void UpdateEvernoteAuthInfo()
         {
             bool authed = false;
             Evernote.EDAM.Type.User user = null;
@@ -395,7 +395,7 @@ namespace FennoTo
                     UpdateDropboxAuthInfo();
                     break;
                 case 2:
-                    UpdateEvernoteAutoInfo();
+                    UpdateEvernoteAuthInfo();
                     break;
             }
         }
