@@ -96,11 +96,10 @@ namespace FennoTo
                     File.Copy(App.ContentsInfoBackupPath, App.ContentsInfoFilePath, true);
                     ContentsManager.Dispose();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // Exceptions from the copy or Dispose are swallowed, so control always reaches
                     // the second Empty check.
-                    var s= ex.Message;
                 }
                 // If the contents are still empty, only the user is told here; nothing else is
                 // done in this handler.

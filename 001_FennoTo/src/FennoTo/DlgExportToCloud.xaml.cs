@@ -76,9 +76,7 @@ namespace FennoTo
                 }
                 catch
                 {
-                    System.DateTime hdtime = DateTime.Now;
-                    long hnsec = hdtime.Ticks;
-                    file = hnsec.ToString();
+                    file = DateTime.Now.Ticks.ToString();
                 }
 
                 string tmp_path = Path.Combine(tempfolder, Path.GetFileNameWithoutExtension(file) + ".pdf");
@@ -334,9 +332,8 @@ namespace FennoTo
                             {
                                 await _DropboxClient.Files.UploadAsync(path + Path.GetFileName(file_path), Dropbox.Api.Files.WriteMode.Overwrite.Instance, body: fs);
                             }
-                            catch (Exception ex)
+                            catch (Exception)
                             {
-                                string msg = ex.Message;
                                 success = false;
                             }
                         }

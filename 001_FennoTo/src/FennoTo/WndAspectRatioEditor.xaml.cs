@@ -37,7 +37,6 @@ namespace FennoTo
             InitializeComponent();
 
             this.DataContext = ParameterManager.Params.Clone();
-            var binding = new Binding("DefaultPaperSize");
             CmbPaperSize.SetBinding(ComboBox.ItemsSourceProperty, "PaperSize");
             CmbPaperSize.DisplayMemberPath = "Caption";
 

@@ -486,7 +486,7 @@ namespace FennoTo
             {
                 var point1 = new Point(0, BtnExport.ActualHeight);
                 var placement = new System.Windows.Controls.Primitives.CustomPopupPlacement(point1, System.Windows.Controls.Primitives.PopupPrimaryAxis.Vertical);
-                return (new[] { placement }).ToArray();
+                return new[] { placement };
             });
             (e.Source as Button).ContextMenu.IsOpen = true;
         }

@@ -102,7 +102,7 @@ namespace FennoTo
             // 原稿の四隅に番号を表示する
             foreach (var drawObject in recognizedObject.DrawObjects)
             {
-                drawObject.Display(recognizedObject.OriginalImageHeight, recognizedObject.OriginalImageWidth, (sender as Panel));
+                drawObject.Display(recognizedObject.OriginalImageHeight, recognizedObject.OriginalImageWidth, panel);
             }
         }
 
