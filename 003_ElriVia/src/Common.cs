@@ -128,7 +128,7 @@ namespace ElriVia
             return defValue;
         }
         /// <summary>nullの場合defValue、それ以外ToInt32()を呼ぶ</summary>
-        public static Int32 StrToIntDev(string inValue, Int32 defValue)
+        public static Int32 StrToIntDef(string inValue, Int32 defValue)
         {
             if (inValue == null) { return defValue; }
 

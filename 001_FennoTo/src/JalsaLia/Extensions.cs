@@ -83,7 +83,7 @@ namespace JalsaLia
         /// <returns></returns>
         public static int ToIntDef(this string obj, int def = 0)
         {
-            return Common.StrToIntDev(obj, def);
+            return Common.StrToIntDef(obj, def);
         }
 
         /// <summary>

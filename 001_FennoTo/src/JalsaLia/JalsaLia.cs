@@ -132,7 +132,7 @@ namespace JalsaLia
         /// <param name="inValue"></param>
         /// <param name="defValue"></param>
         /// <returns></returns>
-        public static int StrToIntDev(string inValue, int defValue)
+        public static int StrToIntDef(string inValue, int defValue)
         {
             if (inValue == null) return defValue;
             try

@@ -142,7 +142,7 @@ namespace JalsaLia
         /// <param name="inValue">変換オブジェクト</param>
         /// <param name="defValue">変更失敗時の既定値</param>
         /// <returns>変換値</returns>
-        public static int StrToIntDev(string inValue, int defValue)
+        public static int StrToIntDef(string inValue, int defValue)
         {
             if (inValue == null) return defValue;
 

@@ -54,7 +54,7 @@ namespace JalsaLia
         /// <returns>変換値</returns>
         public static int ToIntDef(this string obj, int def = 0)
         {
-            return Common.StrToIntDev(obj, def);
+            return Common.StrToIntDef(obj, def);
         }
 
         /// <summary>
