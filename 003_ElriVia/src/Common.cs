@@ -281,7 +281,7 @@ namespace ElriVia
             {
                 Int16? InValue = inValue as Int16?;
 
-                if (((int?)InValue) != null)
+                if (InValue != null)
                 {
                     return (Int16)inValue;
                 }

@@ -42,7 +42,7 @@ namespace JalsaLia
         public static int GetNumberOfDays(DateTime inNewDate, DateTime inOldDate)
         {
             var s = inNewDate.Date - inOldDate.Date;
-            return (int)s.Days;
+            return s.Days;
         }
 
         /// <summary>
