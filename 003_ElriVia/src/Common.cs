@@ -321,9 +321,7 @@ namespace ElriVia
         public static Object GetConfigValue(String inKey, Object inDefault)
         {
 
-            Object result = new Object();
-
-            return result;
+            return new Object();
 
         }
 

@@ -41,8 +41,7 @@ namespace JalsaLia
         /// <returns></returns>
         public static int GetNumberOfDays(DateTime inNewDate, DateTime inOldDate)
         {
-            var s = inNewDate.Date - inOldDate.Date;
-            return s.Days;
+            return (inNewDate.Date - inOldDate.Date).Days;
         }
 
         /// <summary>
