@@ -358,7 +358,7 @@ namespace JalsaLia
         /// <param name="inAction"></param>
         public static void TryRepeat(int timeout, Action inAction)
         {
-            var sec = 0;
+            var count = 0;
             var done = false;
             while (!done)
             {
@@ -370,8 +370,8 @@ namespace JalsaLia
                 catch
                 {
                     //失敗回数が指定回数に達した場合は例外を投げる。
-                    sec++;
-                    if (sec >= timeout)
+                    count++;
+                    if (count >= timeout)
                     {
                         throw;
                     }
@@ -386,9 +386,9 @@ namespace JalsaLia
         /// <returns></returns>
         public static string GetHashString(string target)
         {
-            SHA256 mySHA512 = SHA256.Create();
+            SHA256 sha256 = SHA256.Create();
             byte[] bs = Encoding.UTF8.GetBytes(target);
-            byte[] hs = mySHA512.ComputeHash(bs);
+            byte[] hs = sha256.ComputeHash(bs);
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < hs.Length; i++)
             {

@@ -469,13 +469,13 @@ namespace JalsaLia
         public static string GetHashString(string target)
         {
             var sha256 = SHA256.Create();
-            byte[] sha256HashBytes = Encoding.UTF8.GetBytes(target);
-            byte[] bs = sha256.ComputeHash(sha256HashBytes);
+            byte[] targetBytes = Encoding.UTF8.GetBytes(target);
+            byte[] hashBytes = sha256.ComputeHash(targetBytes);
 
             StringBuilder result = new StringBuilder();
-            for (int i = 0; i < bs.Length; i++)
+            for (int i = 0; i < hashBytes.Length; i++)
             {
-                result.AppendFormat("{0:x2}", bs[i]);
+                result.AppendFormat("{0:x2}", hashBytes[i]);
             }
 
             return result.ToString();
