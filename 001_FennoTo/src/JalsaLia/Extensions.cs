@@ -284,14 +284,14 @@ namespace JalsaLia
         /// <summary>
         /// Enumのラベルを取得する。
         /// </summary>
-        /// <param name="obj"></param>
+        /// <param name="enumType"></param>
         /// <returns></returns>
-        public static string GetEnumLabel(this int value,Type obj, string defValue = "")
+        public static string GetEnumLabel(this int value,Type enumType, string defValue = "")
         {
-            if (!(obj.IsEnum&&Enum.IsDefined(obj, value))) return defValue;
+            if (!(enumType.IsEnum&&Enum.IsDefined(enumType, value))) return defValue;
 
             //Enumにラベルがあるか確認
-            var r = Enum.Parse(obj, value.ToString()).GetEnumLabel();
+            var r = Enum.Parse(enumType, value.ToString()).GetEnumLabel();
             if (r != "") return r;
 
             return defValue;

@@ -281,23 +281,23 @@ namespace JalsaLia
         /// 自身のEnum値からラベル値を返すIntメソッド
         /// </summary>
         /// <param name="value">データ</param>
-        /// <param name="obj">Eunumクラスの型</param>
+        /// <param name="enumType">Eunumクラスの型</param>
         /// <param name="defValue">ラベル値がない場合に返す既定値</param>
         /// <returns>ラベル値</returns>
-        public static string GetEnumLabel(this int value, Type obj, string defValue = "")
+        public static string GetEnumLabel(this int value, Type enumType, string defValue = "")
         {
-            if (!obj.IsEnum)
+            if (!enumType.IsEnum)
             {
                 return defValue;
             }
 
-            if (!Enum.IsDefined(obj, value))
+            if (!Enum.IsDefined(enumType, value))
             {
                 return defValue;
             }
             else
             {
-                return Enum.Parse(obj, value.ToString()).GetEnumLabel();
+                return Enum.Parse(enumType, value.ToString()).GetEnumLabel();
             }
         }
         #endregion
