@@ -365,13 +365,13 @@ namespace JalsaLia.Draw
             vecY = vecY == 0 ? 1 : vecY;
             if (vecY * vecX < 0)
             {
-                Point point1 = dPoints.Points[1];
+                Point dPoint1 = dPoints.Points[1];
                 dPoints.Points[1] = dPoints.Points[3];
-                dPoints.Points[3] = point1;
+                dPoints.Points[3] = dPoint1;
 
-                Point point2 = iPoints.Points[1];
+                Point iPoint1 = iPoints.Points[1];
                 iPoints.Points[1] = iPoints.Points[3];
-                iPoints.Points[3] = point2;
+                iPoints.Points[3] = iPoint1;
 
                 // Handles swap with their corners so each one still sits on the corner of its
                 // index.
