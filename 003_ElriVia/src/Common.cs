@@ -128,7 +128,7 @@ namespace ElriVia
             return defValue;
         }
         /// <summary>nullの場合defValue、それ以外ToInt32()を呼ぶ</summary>
-        public static Int32 StrToIntDev(string inValue, Int32 defValue)
+        public static Int32 StrToIntDef(string inValue, Int32 defValue)
         {
             if (inValue == null) { return defValue; }
 
@@ -281,7 +281,7 @@ namespace ElriVia
             {
                 Int16? InValue = inValue as Int16?;
 
-                if (((int?)InValue) != null)
+                if (InValue != null)
                 {
                     return (Int16)inValue;
                 }
@@ -321,9 +321,7 @@ namespace ElriVia
         public static Object GetConfigValue(String inKey, Object inDefault)
         {
 
-            Object result = new Object();
-
-            return result;
+            return new Object();
 
         }
 

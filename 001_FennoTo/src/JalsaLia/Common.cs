@@ -41,8 +41,7 @@ namespace JalsaLia
         /// <returns></returns>
         public static int GetNumberOfDays(DateTime inNewDate, DateTime inOldDate)
         {
-            var s = inNewDate.Date - inOldDate.Date;
-            return (int)s.Days;
+            return (inNewDate.Date - inOldDate.Date).Days;
         }
 
         /// <summary>
@@ -132,7 +131,7 @@ namespace JalsaLia
         /// <param name="inValue"></param>
         /// <param name="defValue"></param>
         /// <returns></returns>
-        public static int StrToIntDev(string inValue, int defValue)
+        public static int StrToIntDef(string inValue, int defValue)
         {
             if (inValue == null) return defValue;
             try
@@ -359,7 +358,7 @@ namespace JalsaLia
         /// <param name="inAction"></param>
         public static void TryRepeat(int timeout, Action inAction)
         {
-            var sec = 0;
+            var count = 0;
             var done = false;
             while (!done)
             {
@@ -371,8 +370,8 @@ namespace JalsaLia
                 catch
                 {
                     //失敗回数が指定回数に達した場合は例外を投げる。
-                    sec++;
-                    if (sec >= timeout)
+                    count++;
+                    if (count >= timeout)
                     {
                         throw;
                     }
@@ -387,9 +386,9 @@ namespace JalsaLia
         /// <returns></returns>
         public static string GetHashString(string target)
         {
-            SHA256 mySHA512 = SHA256.Create();
+            SHA256 sha256 = SHA256.Create();
             byte[] bs = Encoding.UTF8.GetBytes(target);
-            byte[] hs = mySHA512.ComputeHash(bs);
+            byte[] hs = sha256.ComputeHash(bs);
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < hs.Length; i++)
             {
