@@ -43,7 +43,7 @@ namespace FennoTo.Classes
                 bool finished = false;
                 var subnet = GetSubnetBroadcastAddress();
 
-                Byte[] sendBytes;
+                Byte[] data;
 
                 //送受信処理
                 do
@@ -65,8 +65,8 @@ namespace FennoTo.Classes
                         //タイムアウト時間内はブロードキャストし続ける
                         //送信方法
 
-                        sendBytes = enc.GetBytes(password + "|" + subnet[idx, 2]);
-                        udp.Send(sendBytes, sendBytes.Length, subnet[idx, 0], UdpPort);
+                        data = enc.GetBytes(password + "|" + subnet[idx, 2]);
+                        udp.Send(data, data.Length, subnet[idx, 0], UdpPort);
 
                         idx++;
 
@@ -74,13 +74,13 @@ namespace FennoTo.Classes
                         bool result = false;
                         for (int i = 0; i < 10; i++)
                         {
-                            sendBytes = udp.Receive(ref ep);
-                            string recvText = enc.GetString(sendBytes);
+                            data = udp.Receive(ref ep);
+                            string recvText = enc.GetString(data);
 
                             if (recvText.Contains("http"))
                             {
-                                sendBytes = enc.GetBytes("OK");
-                                udp.Send(sendBytes, sendBytes.Length, ep.Address.ToString(), UdpPort);
+                                data = enc.GetBytes("OK");
+                                udp.Send(data, data.Length, ep.Address.ToString(), UdpPort);
 
                                 callback.Invoke(recvText);
                                 result = true;

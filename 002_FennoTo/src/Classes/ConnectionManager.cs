@@ -162,18 +162,18 @@ namespace FennoTo.Classes
                 {
                     Connection candidate = new Connection();
                     candidate.Password = connection.Password;
-                    Broadcaster.SendUDP(candidate.Password, (ep) =>
+                    Broadcaster.SendUDP(candidate.Password, (url) =>
                     {
                         owner.Dispatcher.Invoke(new Action(() =>
                         {
-                            if (ep == null)
+                            if (url == null)
                             {
                                 pairingFailedCallback(candidate);
                                 return;
                             }
 
                             ConnectionManager.Connection.AddNew(candidate);
-                            candidate.Url = ep;
+                            candidate.Url = url;
 
                             DlgConnectionName dlgConnectionName = new DlgConnectionName();
                             dlgConnectionName.Owner = owner;
@@ -204,9 +204,9 @@ namespace FennoTo.Classes
             Thread th = new Thread(new ThreadStart(delegate
             {
                 StringBuilder sResponse = new StringBuilder();
-                int maxSecound = Properties.Settings.Default.ConnectionTimeOut;
+                int timeOut = Properties.Settings.Default.ConnectionTimeOut;
                 DateTime dtStart = DateTime.Now;
-                TimeSpan t;
+                TimeSpan elapsed;
                 do
                 {
                     if (_AboatConnection)
@@ -216,9 +216,9 @@ namespace FennoTo.Classes
                     }
                     try
                     {
-                        Uri relativeUri = new Uri(String.Format("{0}/?action=pinger&password={1}", connection.Url, Uri.EscapeDataString(connection.Password)));
-                        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(relativeUri);
-                        req.Timeout = maxSecound / 10;
+                        Uri pingerUri = new Uri(String.Format("{0}/?action=pinger&password={1}", connection.Url, Uri.EscapeDataString(connection.Password)));
+                        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(pingerUri);
+                        req.Timeout = timeOut / 10;
                         using (WebResponse res = req.GetResponse())
                         using (Stream resSt = res.GetResponseStream())
                         using (StreamReader sr = new StreamReader(resSt))
@@ -240,13 +240,13 @@ namespace FennoTo.Classes
                     }
 
                     Thread.Sleep(500);
-                    t = DateTime.Now - dtStart;
+                    elapsed = DateTime.Now - dtStart;
                     if (_AboatConnection)
                     {
                         owner.Dispatcher.Invoke(new Action(() => { connectionFailedCallback(null); }));
                         return;
                     }
-                } while (t.TotalMilliseconds <= maxSecound);
+                } while (elapsed.TotalMilliseconds <= timeOut);
                 owner.Dispatcher.Invoke(new Action(() => { connectionFailedCallback(connection); }));
             }));
             th.Start();
