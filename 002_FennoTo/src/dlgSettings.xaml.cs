@@ -82,8 +82,8 @@ namespace FennoTo
         public CustomPopupPlacement[] placePopup(Size popupSize, Size targetSize, Point offset)
         {
             Point point = BtnCaltaLiaRefer.PointToScreen(new Point(0, BtnCaltaLiaRefer.ActualHeight));
-            CustomPopupPlacement placement1 = new CustomPopupPlacement(point, PopupPrimaryAxis.Vertical);
-            return new CustomPopupPlacement[] { placement1 };
+            CustomPopupPlacement placement = new CustomPopupPlacement(point, PopupPrimaryAxis.Vertical);
+            return new CustomPopupPlacement[] { placement };
         }
 
         /// <summary>

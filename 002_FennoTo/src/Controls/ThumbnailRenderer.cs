@@ -60,10 +60,10 @@ namespace FennoTo.Controls
 			_Image = new Image();
 			_Image.DataContext = item;
 			_Image.SetBinding(UIElement.OpacityProperty, new Binding("SelectStyle"));
-			var thSizeBinding1 = new Binding("ThumbnailSize");
-			thSizeBinding1.Source = _ContentManager;
-			_Image.SetBinding(FrameworkElement.WidthProperty, thSizeBinding1);
-			_Image.SetBinding(FrameworkElement.HeightProperty, thSizeBinding1);
+			var thSizeBinding = new Binding("ThumbnailSize");
+			thSizeBinding.Source = _ContentManager;
+			_Image.SetBinding(FrameworkElement.WidthProperty, thSizeBinding);
+			_Image.SetBinding(FrameworkElement.HeightProperty, thSizeBinding);
 			_Image.Margin = new Thickness(10);
 			_Image.Stretch = Stretch.Uniform;
 
