@@ -29,8 +29,8 @@ namespace FennoTo
 
         private void BtnOK_Click(object sender, RoutedEventArgs e)
         {
-            String vl_Value = TxtPassword.Text.Trim();
-            if (vl_Value != "")
+            String password = TxtPassword.Text.Trim();
+            if (password != "")
             {
                 if (!Regex.IsMatch(TxtPassword.Text, @"^[a-zA-Z0-9]+$"))
                 {

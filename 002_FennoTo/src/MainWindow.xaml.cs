@@ -117,12 +117,12 @@ namespace FennoTo
         {
             Thread th = new Thread(new ThreadStart(() =>
             {
-                string[] fs = Directory.GetFiles(ContentManager.Content.TempFolderPath);
-                foreach (string f in fs)
+                string[] files = Directory.GetFiles(ContentManager.Content.TempFolderPath);
+                foreach (string file in files)
                 {
                     try
                     {
-                        File.Delete(f);
+                        File.Delete(file);
                     }
                     catch { }
                 }
@@ -452,8 +452,8 @@ namespace FennoTo
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     ContentManager.Content.DownloadFilePath = dlg.SelectedPath;
-                    DlgDownloader f = new DlgDownloader();
-                    f.ShowDialog();
+                    DlgDownloader downloader = new DlgDownloader();
+                    downloader.ShowDialog();
                 }
             }
         }
@@ -877,21 +877,21 @@ namespace FennoTo
             {
                 return;
             }
-            foreach (var obj in cm.Items)
+            foreach (var item in cm.Items)
             {
                 MenuItem menuItem;
                 Separator separator;
-                if (obj is MenuItem)
+                if (item is MenuItem)
                 {
-                    menuItem = (obj as MenuItem);
+                    menuItem = (item as MenuItem);
                     if (menuItem.Name == "ContextMenuDownload" || menuItem.Name == "ContextMenuUpload")
                     {
                         menuItem.Visibility = System.Windows.Visibility.Collapsed;
                     }
                 }
-                if (obj is Separator)
+                if (item is Separator)
                 {
-                    separator = (obj as Separator);
+                    separator = (item as Separator);
                     if (separator.Name == "SrtContextMenu")
                     {
                         separator.Visibility = System.Windows.Visibility.Collapsed;

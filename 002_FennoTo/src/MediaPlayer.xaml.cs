@@ -97,8 +97,8 @@ namespace FennoTo
 
         private void SldSeconds_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            double vl_Value = e.GetPosition(SldSeconds).X / SldSeconds.ActualWidth * SldSeconds.Maximum;
-            MetPlayer.Position = new TimeSpan(0, 0, 0, 0, (int)(vl_Value));
+            double milliseconds = e.GetPosition(SldSeconds).X / SldSeconds.ActualWidth * SldSeconds.Maximum;
+            MetPlayer.Position = new TimeSpan(0, 0, 0, 0, (int)(milliseconds));
         }
 
         private void Start()
@@ -122,7 +122,7 @@ namespace FennoTo
 
         private void SldSeconds_MouseMove(object sender, MouseEventArgs e)
         {
-            double vl_Value = e.GetPosition(SldSeconds).X / SldSeconds.ActualWidth * SldSeconds.Maximum;
+            double milliseconds = e.GetPosition(SldSeconds).X / SldSeconds.ActualWidth * SldSeconds.Maximum;
             if (this.MetPlayer.NaturalDuration.HasTimeSpan)
             {
                 string format = "HH:mm:ss";
@@ -131,7 +131,7 @@ namespace FennoTo
                     //１時間未満時
                     format = "mm:ss";
                 }
-                SldSeconds.ToolTip = new DateTime(0).Add(new TimeSpan(0, 0, 0, 0, (int)(vl_Value))).ToString(format);
+                SldSeconds.ToolTip = new DateTime(0).Add(new TimeSpan(0, 0, 0, 0, (int)(milliseconds))).ToString(format);
             }
         }
 

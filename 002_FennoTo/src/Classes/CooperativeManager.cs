@@ -249,8 +249,8 @@ namespace FennoTo.Classes
         // ClickedButton is read only after the tool exits, with -1 passed to ToIntDef as the
         // fallback. Only Cancel (1) restores the window; any other value marks SourceApp and
         // closes it.
-        var e = _Ini["Setting", "ClickedButton"].ToIntDef(-1);
-        if (e == (int)ClickButton.Cancel)
+        var clickedButton = _Ini["Setting", "ClickedButton"].ToIntDef(-1);
+        if (clickedButton == (int)ClickButton.Cancel)
         {
           Application.Current.MainWindow.ShowInTaskbar = true;
           Application.Current.MainWindow.WindowState = WindowState.Normal;

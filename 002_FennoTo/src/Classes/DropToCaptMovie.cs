@@ -64,11 +64,11 @@ namespace FennoTo.Classes
       Marshal.StructureToPtr(df, pDrop, true);
       Marshal.Copy(buf, 0, IntPtr.Add(pDrop, (int)df.pFiles), buf.Length);
 
-      IntPtr ptr = FindWindow("TfrmCaptMovie", null);
+      IntPtr captMovieWindow = FindWindow("TfrmCaptMovie", null);
 
       // PostMessage returns at once, without waiting for the tool to handle the drop. A posted
       // block is freed by the receiver; one that could not be posted is freed here.
-      if (!PostMessage(ptr, WM_DROPFILES, pDrop, IntPtr.Zero))
+      if (!PostMessage(captMovieWindow, WM_DROPFILES, pDrop, IntPtr.Zero))
       {
         Marshal.FreeHGlobal(pDrop);
       }

@@ -23,7 +23,7 @@ namespace FennoTo.Classes
       var maxFrameSize = (int)value;
       var bitmap = (BitmapImage)parameter;
 
-      double bitmapSize;
+      double ratio;
       double left;
       double top;
       // Example: a frame of 200 and a bitmap 400 wide by 300 high give a ratio of 0.75 and a
@@ -31,14 +31,14 @@ namespace FennoTo.Classes
       // takes the else branch, with both values at 15.
       if(bitmap.Width > bitmap.Height)
       {
-        bitmapSize = (double)bitmap.Height / bitmap.Width;
+        ratio = (double)bitmap.Height / bitmap.Width;
         left = 15;
-        top = 15 + ((double)maxFrameSize - ((double)maxFrameSize * bitmapSize)) / 2;
+        top = 15 + ((double)maxFrameSize - ((double)maxFrameSize * ratio)) / 2;
       }
       else
       {
-        bitmapSize = (double)bitmap.Width / bitmap.Height;
-        left = 15 + ((double)maxFrameSize - ((double)maxFrameSize * bitmapSize)) / 2;
+        ratio = (double)bitmap.Width / bitmap.Height;
+        left = 15 + ((double)maxFrameSize - ((double)maxFrameSize * ratio)) / 2;
         top = 15;
       }
 

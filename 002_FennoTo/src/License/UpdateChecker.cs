@@ -136,9 +136,9 @@ namespace FennoTo.License
 
                                 //更新できるものがあったので、確認ダイアログを開く
                                 string msg = string.Format(Properties.Resources.最新バージョンが見つかりました, sVersion, sDate);
-                                MessageBoxResult result2 = MessageBox.Show(msg, Properties.Resources.アプリ名, MessageBoxButton.YesNo);
+                                MessageBoxResult answer = MessageBox.Show(msg, Properties.Resources.アプリ名, MessageBoxButton.YesNo);
 
-                                if (result2 == MessageBoxResult.Yes)
+                                if (answer == MessageBoxResult.Yes)
                                 {
                                     Uri updateUri;
                                     if (Uri.TryCreate(sURL.Trim(), UriKind.Absolute, out updateUri) &&
