@@ -856,7 +856,7 @@ namespace FennoTo
         private void BtnCoHelp_Click(object sender, RoutedEventArgs e)
         {
 		// 同時にctrl+shift+alt がおされているようであれば、フラグをクリアする
-		bool b_clear = ((int)0x8000 == ((int)0x8000 & GetKeyState((int)System.Windows.Forms.Keys.LMenu) & 
+		bool b_clear = (0x8000 == (0x8000 & GetKeyState((int)System.Windows.Forms.Keys.LMenu) & 
 											 GetKeyState((int)System.Windows.Forms.Keys.LControlKey) &
 											 GetKeyState((int)System.Windows.Forms.Keys.LShiftKey)));
 		if (b_clear)
@@ -872,7 +872,7 @@ namespace FennoTo
         private void Window_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             FrameworkElement src = e.Source as FrameworkElement;
-            ContextMenu cm = src.ContextMenu as ContextMenu;
+            ContextMenu cm = src.ContextMenu;
             if (cm == null)
             {
                 return;

@@ -34,7 +34,7 @@ namespace FennoTo
             ImageViewer form = new ImageViewer();
 
             // サムネイルリストで選択されたインデックスのコンテンツを取得
-            ContentItem item = (((sender as ListBox).SelectedItem as ThumbnailRenderer).Item as ContentItem);
+            ContentItem item = ((sender as ListBox).SelectedItem as ThumbnailRenderer).Item;
 
             ContentManager.Content.LoadImage(form.ImgImage, form.PrgProgress, item);
 

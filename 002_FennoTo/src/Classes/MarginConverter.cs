@@ -31,13 +31,13 @@ namespace FennoTo.Classes
       // takes the else branch, with both values at 15.
       if(bitmap.Width > bitmap.Height)
       {
-        ratio = (double)bitmap.Height / bitmap.Width;
+        ratio = bitmap.Height / bitmap.Width;
         left = 15;
         top = 15 + ((double)maxFrameSize - ((double)maxFrameSize * ratio)) / 2;
       }
       else
       {
-        ratio = (double)bitmap.Width / bitmap.Height;
+        ratio = bitmap.Width / bitmap.Height;
         left = 15 + ((double)maxFrameSize - ((double)maxFrameSize * ratio)) / 2;
         top = 15;
       }
