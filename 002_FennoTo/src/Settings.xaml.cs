@@ -15,7 +15,7 @@ namespace FennoTo
     /// </summary>
     public partial class Settings : Window
     {
-        System.Nullable<bool> _DialogResult = false;
+        bool? _DialogResult = false;
 
         public Settings()
         {

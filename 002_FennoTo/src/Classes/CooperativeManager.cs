@@ -125,7 +125,7 @@ namespace FennoTo.Classes
       ContentManager.Content.DownloadFilePath = tmpPath;
       DlgDownloader dlg = new DlgDownloader();
       bool? dlgResult = dlg.ShowDialog();
-      if(dlgResult.GetValueOrDefault() && dlgResult.HasValue)
+      if(dlgResult == true)
       {
         var files = Directory.GetFiles(tmpPath);
         if(files.Length > 0)
@@ -170,7 +170,7 @@ namespace FennoTo.Classes
 
       bool? dlrRet = DoDownloadImage();
 
-      if(dlrRet.GetValueOrDefault() && dlrRet.HasValue)
+      if(dlrRet == true)
       {
         Application.Current.MainWindow.Close();
       }
@@ -185,7 +185,7 @@ namespace FennoTo.Classes
       }
 
       bool? dlgRet = DoDownloadImage();
-      if(dlgRet.GetValueOrDefault() && dlgRet.HasValue)
+      if(dlgRet == true)
       {
         Application.Current.MainWindow.Close();
       }
@@ -200,7 +200,7 @@ namespace FennoTo.Classes
 
       bool? dlrRet = DoDownloadImage();
 
-      if (dlrRet.GetValueOrDefault() && dlrRet.HasValue)
+      if (dlrRet == true)
       {
         Application.Current.MainWindow.Close();
       }
