@@ -203,7 +203,6 @@ namespace FennoTo.Classes
         {
             Thread th = new Thread(new ThreadStart(delegate
             {
-                StringBuilder sResponse = new StringBuilder();
                 int timeOut = Properties.Settings.Default.ConnectionTimeOut;
                 DateTime dtStart = DateTime.Now;
                 TimeSpan elapsed;

@@ -144,7 +144,7 @@ namespace FennoTo.License
                                     if (Uri.TryCreate(sURL.Trim(), UriKind.Absolute, out updateUri) &&
                                         (updateUri.Scheme == Uri.UriSchemeHttp || updateUri.Scheme == Uri.UriSchemeHttps))
                                     {
-                                        System.Diagnostics.Process p = System.Diagnostics.Process.Start(updateUri.AbsoluteUri);
+                                        System.Diagnostics.Process.Start(updateUri.AbsoluteUri);
                                     }
                                 }
                             }
