@@ -708,7 +708,7 @@ namespace FennoTo.Classes
 
             }
 
-            itm.Value[0] = (byte)(1);
+            itm.Value[0] = (byte)ExifOrientation.Horizontal_Normal;
             bmp.SetPropertyItem(itm);
         }
 
