@@ -117,12 +117,12 @@ namespace FennoTo
         {
             Thread th = new Thread(new ThreadStart(() =>
             {
-                string[] fs = Directory.GetFiles(ContentManager.Content.TempFolderPath);
-                foreach (string f in fs)
+                string[] files = Directory.GetFiles(ContentManager.Content.TempFolderPath);
+                foreach (string file in files)
                 {
                     try
                     {
-                        File.Delete(f);
+                        File.Delete(file);
                     }
                     catch { }
                 }
@@ -452,8 +452,8 @@ namespace FennoTo
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     ContentManager.Content.DownloadFilePath = dlg.SelectedPath;
-                    DlgDownloader f = new DlgDownloader();
-                    f.ShowDialog();
+                    DlgDownloader downloader = new DlgDownloader();
+                    downloader.ShowDialog();
                 }
             }
         }
@@ -856,7 +856,7 @@ namespace FennoTo
         private void BtnCoHelp_Click(object sender, RoutedEventArgs e)
         {
 		// 同時にctrl+shift+alt がおされているようであれば、フラグをクリアする
-		bool b_clear = ((int)0x8000 == ((int)0x8000 & GetKeyState((int)System.Windows.Forms.Keys.LMenu) & 
+		bool b_clear = (0x8000 == (0x8000 & GetKeyState((int)System.Windows.Forms.Keys.LMenu) & 
 											 GetKeyState((int)System.Windows.Forms.Keys.LControlKey) &
 											 GetKeyState((int)System.Windows.Forms.Keys.LShiftKey)));
 		if (b_clear)
@@ -872,26 +872,26 @@ namespace FennoTo
         private void Window_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             FrameworkElement src = e.Source as FrameworkElement;
-            ContextMenu cm = src.ContextMenu as ContextMenu;
+            ContextMenu cm = src.ContextMenu;
             if (cm == null)
             {
                 return;
             }
-            foreach (var obj in cm.Items)
+            foreach (var item in cm.Items)
             {
                 MenuItem menuItem;
                 Separator separator;
-                if (obj is MenuItem)
+                if (item is MenuItem)
                 {
-                    menuItem = (obj as MenuItem);
+                    menuItem = (item as MenuItem);
                     if (menuItem.Name == "ContextMenuDownload" || menuItem.Name == "ContextMenuUpload")
                     {
                         menuItem.Visibility = System.Windows.Visibility.Collapsed;
                     }
                 }
-                if (obj is Separator)
+                if (item is Separator)
                 {
-                    separator = (obj as Separator);
+                    separator = (item as Separator);
                     if (separator.Name == "SrtContextMenu")
                     {
                         separator.Visibility = System.Windows.Visibility.Collapsed;

@@ -125,7 +125,7 @@ namespace FennoTo.Classes
       ContentManager.Content.DownloadFilePath = tmpPath;
       DlgDownloader dlg = new DlgDownloader();
       bool? dlgResult = dlg.ShowDialog();
-      if(dlgResult.GetValueOrDefault() && dlgResult.HasValue)
+      if(dlgResult == true)
       {
         var files = Directory.GetFiles(tmpPath);
         if(files.Length > 0)
@@ -170,7 +170,7 @@ namespace FennoTo.Classes
 
       bool? dlrRet = DoDownloadImage();
 
-      if(dlrRet.GetValueOrDefault() && dlrRet.HasValue)
+      if(dlrRet == true)
       {
         Application.Current.MainWindow.Close();
       }
@@ -185,7 +185,7 @@ namespace FennoTo.Classes
       }
 
       bool? dlgRet = DoDownloadImage();
-      if(dlgRet.GetValueOrDefault() && dlgRet.HasValue)
+      if(dlgRet == true)
       {
         Application.Current.MainWindow.Close();
       }
@@ -200,7 +200,7 @@ namespace FennoTo.Classes
 
       bool? dlrRet = DoDownloadImage();
 
-      if (dlrRet.GetValueOrDefault() && dlrRet.HasValue)
+      if (dlrRet == true)
       {
         Application.Current.MainWindow.Close();
       }
@@ -249,8 +249,8 @@ namespace FennoTo.Classes
         // ClickedButton is read only after the tool exits, with -1 passed to ToIntDef as the
         // fallback. Only Cancel (1) restores the window; any other value marks SourceApp and
         // closes it.
-        var e = _Ini["Setting", "ClickedButton"].ToIntDef(-1);
-        if (e == (int)ClickButton.Cancel)
+        var clickedButton = _Ini["Setting", "ClickedButton"].ToIntDef(-1);
+        if (clickedButton == (int)ClickButton.Cancel)
         {
           Application.Current.MainWindow.ShowInTaskbar = true;
           Application.Current.MainWindow.WindowState = WindowState.Normal;
