@@ -20,7 +20,7 @@ namespace FennoTo.Tests
     // What the cloud transfers rest on, against the Dropbox and Evernote stand-ins: the saved tokens
     // turned into a Dropbox client (DropboxAuth.StandardConnect) and an Evernote connection
     // (EvernoteAuth.StandardENConnect), and EvernoteAuth's OAuth 1.0a sign-in. The dialogs around them
-    // (DlgExportToCloud, DlgImportFromCloud, DlgSelectDBFolder, the sign-in dialogs, dlgsettings) are WPF
+    // (DlgExportToCloud, DlgImportFromCloud, DlgSelectDBFolder, the sign-in dialogs, DlgSettings) are WPF
     // and ContentsManager needs App (a WPF Application), so none of them runs under Mono; the tests make
     // the calls those dialogs make, in their order. The settings are FennoTo's own (internal) ones.
     internal static class Cloud
@@ -94,7 +94,7 @@ namespace FennoTo.Tests
 
             using (DropboxClient client = DropboxAuth.StandardConnect())
             {
-                // dlgsettings' Dropbox tab and the cloud dialogs' check of the sign-in.
+                // DlgSettings' Dropbox tab and the cloud dialogs' check of the sign-in.
                 Assert.Equal(Environment.UserName + "@localhost", (await client.Users.GetCurrentAccountAsync()).Email);
 
                 // DlgExportToCloud.SendDropbox: the folder DlgSelectDBFolder gave, "/", the file's name.
@@ -115,7 +115,7 @@ namespace FennoTo.Tests
         public async Task WithoutSignInTheAccountCallFails()
         {
             // The cloud dialogs read this failure as "not signed in" and open the sign-in dialog;
-            // dlgsettings shows 認証されていません.
+            // DlgSettings shows 認証されていません.
             Cloud.Settings["DropboxToken"] = "";
 
             using (DropboxClient client = DropboxAuth.StandardConnect())
@@ -203,7 +203,7 @@ namespace FennoTo.Tests
             auth.AccessTokenGet(HttpUtility.ParseQueryString(callback.Query)["oauth_verifier"]);
             Assert.NotEqual(requestToken, auth.Token);
 
-            // DlgEvernoteAuth saves the token; dlgsettings' Evernote tab reads the account with it.
+            // DlgEvernoteAuth saves the token; DlgSettings' Evernote tab reads the account with it.
             Cloud.Settings["EvernoteToken"] = auth.Token;
             ENConnect en = EvernoteAuth.StandardENConnect();
             Evernote.EDAM.Type.User user = en.GetUserInfo();
