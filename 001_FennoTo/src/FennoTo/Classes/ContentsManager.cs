@@ -162,7 +162,7 @@ namespace FennoTo.Classes
 		/// </summary>
 		public List<ImageItem> LoadContetnsData(string[] inFiles)
 		{
-			var newPath = DateTime.Now.Ticks.ToString();
+			var ticks = DateTime.Now.Ticks.ToString();
 			var strContentsSavePath = GetContentsSaveFolderPath();
 			var strThumbnailSavePath = GetThumbnailSaveFolderPath();
 			bool isNgFile = false;
@@ -170,7 +170,7 @@ namespace FennoTo.Classes
             var retList = new List<ImageItem>();
 			foreach (string inFile in inFiles)
 			{
-				string savePath = Path.Combine(strContentsSavePath, string.Format(@"{0}_{1}{2}", Path.GetFileNameWithoutExtension(inFile), newPath, Path.GetExtension(inFile)));
+				string savePath = Path.Combine(strContentsSavePath, string.Format(@"{0}_{1}{2}", Path.GetFileNameWithoutExtension(inFile), ticks, Path.GetExtension(inFile)));
 				try
 				{
 					File.Copy(inFile, savePath);
@@ -197,7 +197,7 @@ namespace FennoTo.Classes
         /// </summary>
         public List<ImageItem> LoadContetnsData(List<Bitmap> bmps, Category dest = Category.Non, int insertIndex = 0)
 		{
-			var newPath = DateTime.Now.Ticks.ToString();
+			var ticks = DateTime.Now.Ticks.ToString();
 			var strContentsSavePath = GetContentsSaveFolderPath();
 			var strThumbnailSavePath = GetThumbnailSaveFolderPath();
 			bool isNgFile = false;
@@ -205,7 +205,7 @@ namespace FennoTo.Classes
             var retList = new List<ImageItem>();
             for(int i = 0 ; i < bmps.Count ; i ++)
 			{
-				string savePath = Path.Combine(strContentsSavePath, string.Format(@"{0}_{1}.jpg", newPath, i));
+				string savePath = Path.Combine(strContentsSavePath, string.Format(@"{0}_{1}.jpg", ticks, i));
 				try
 				{
 					// JPG保存
@@ -261,8 +261,8 @@ namespace FennoTo.Classes
 			{
                 if (item is GroupItem)
                 {
-                    foreach (var g_item in GetGroupMember(item.GroupId))
-                        exportItems.Add(g_item as ImageItem);
+                    foreach (var member in GetGroupMember(item.GroupId))
+                        exportItems.Add(member as ImageItem);
                 }
                 else
                 {
@@ -287,10 +287,10 @@ namespace FennoTo.Classes
                 {
 					var maxCnt = exportItems.Count();
 					var cnt = 0;
-					foreach (var project in exportItems)
+					foreach (var exportItem in exportItems)
 					{
-						var tmpPath = JalsaLia.Common.ValidFilePath(Path.Combine(folderPath, project.ExportFileName));
-						File.Copy(project.FilePath, tmpPath);
+						var tmpPath = JalsaLia.Common.ValidFilePath(Path.Combine(folderPath, exportItem.ExportFileName));
+						File.Copy(exportItem.FilePath, tmpPath);
 						if (progressCallback != null)
 						{
 							progressCallback(maxCnt, ++cnt);
@@ -815,11 +815,11 @@ namespace FennoTo.Classes
 
 			// グループアイテムを作成し現在表示しているカテゴリに追加する
             int index = AllItems.IndexOf(SelectedItems[0]);
-			var _groupItem = new GroupItem();
+			var groupItem = new GroupItem();
 			//グループのほうが優先されるようになった
-            _groupItem.StorageBox = SelectedItems[0].StorageBox;
-			_AllItems.Insert(index, _groupItem);
-			_groupItem.CreateGroup(SelectedItems, _AllItems);
+            groupItem.StorageBox = SelectedItems[0].StorageBox;
+			_AllItems.Insert(index, groupItem);
+			groupItem.CreateGroup(SelectedItems, _AllItems);
 			Save();
 		}
 
@@ -833,9 +833,9 @@ namespace FennoTo.Classes
 				return;
 
             var item = SelectedItems[0];
-			foreach (var _item in _AllItems.Where(x => x is ImageItem && x.GroupId == item.GroupId))
+			foreach (var member in _AllItems.Where(x => x is ImageItem && x.GroupId == item.GroupId))
 			{
-				_item.GroupId = 0;
+				member.GroupId = 0;
 			}
 			// グループアイテムを限定破棄する
 			item.Deleted = true;
