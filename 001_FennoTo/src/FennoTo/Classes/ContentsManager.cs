@@ -849,7 +849,7 @@ namespace FennoTo.Classes
         {
             bool ret = false;
             if(item is GroupItem){
-                ret = AllItems.Where(x => x.GroupId == (item as GroupItem).GroupId && x.Protected).Any();
+                ret = AllItems.Where(x => x.GroupId == item.GroupId && x.Protected).Any();
             }else{
                 ret = item.Protected;
             }

@@ -522,7 +522,7 @@ namespace FennoTo.Classes {
                             List<System.Windows.Point> _points = new List<System.Windows.Point>();
                             outLineContours.Add(_points);
                             for (int j = 0; j < i.Total; j++) {
-                                _points.Add(new System.Windows.Point((double)(i[j].Value.X) , (double)(i[j].Value.Y)));
+                                _points.Add(new System.Windows.Point(i[j].Value.X, i[j].Value.Y));
                             }
                         }
                     }

@@ -186,7 +186,7 @@ namespace FennoTo.Classes
                 {
                     double rate = Properties.Settings.Default.ProcessingImageSize / 3200.0;
                     if (rate == 0) { rate = 1; }
-                    return (int)((double)Accuracy * rate);
+                    return (int)(Accuracy * rate);
                 }
             }
         }
