@@ -322,7 +322,7 @@ namespace FennoTo.Classes
         /// <param name="progressCallback">進捗通知のコールバック</param>
         public static void DownloadQueueImage(Action<string> complateCallback, Action failedCallback, Action<DownloadProgressChangedEventArgs> progressCallback)
         {
-            string fileName = string.Empty;
+            string savedFilePath = string.Empty;
 
             using (var wc = new WebClient())
             {
@@ -345,10 +345,10 @@ namespace FennoTo.Classes
                             if (result.Length > 0)
                             {
                                 // Save File
-                                fileName = SaveDownloadImage(wc, result);
-                                if (File.Exists(fileName))
+                                savedFilePath = SaveDownloadImage(wc, result);
+                                if (File.Exists(savedFilePath))
                                 {
-                                    complateCallback(fileName);
+                                    complateCallback(savedFilePath);
                                 }
                                 else
                                 {
