@@ -101,7 +101,6 @@ namespace FennoTo.Classes
         {
             Thread thread = new Thread(new ThreadStart(() =>
             {
-                StringBuilder report = new StringBuilder();
                 int timeOut = Properties.Settings.Default.ConnectionTimeOut;
                 DateTime dtStart = DateTime.Now;
                 TimeSpan elapsedTime;
@@ -170,7 +169,6 @@ namespace FennoTo.Classes
         {
             Thread thread = new Thread(new ThreadStart(() =>
             {
-                StringBuilder report = new StringBuilder();
                 int timeOut = Properties.Settings.Default.ConnectionTimeOut;
                 DateTime dtStart = DateTime.Now;
                 TimeSpan elapsedTime;

@@ -25,11 +25,9 @@ namespace FennoTo.Classes
         {
             get
             {
-                BitmapSource desc = null;
                 if (Protected)
                 {
-                    desc = new BitmapImage(new Uri("../Resources/Protected_G.png", UriKind.Relative));
-                    return desc;
+                    return new BitmapImage(new Uri("../Resources/Protected_G.png", UriKind.Relative));
                 }
                 return base.Thumbnail;
             }

@@ -59,7 +59,7 @@ namespace FennoTo.Classes
             foreach (string pttn in pttns)
             {
                 string[] files = Directory.GetFiles(path, pttn, SearchOption.AllDirectories);
-                ret = files.ToArray().Concat(ret).ToArray();
+                ret = files.Concat(ret).ToArray();
             }
             Array.Sort(ret);
             return ret;

@@ -399,7 +399,6 @@ namespace FennoTo.Controls
 
         private void LstThumbnail_QueryContinueDrag(object sender, QueryContinueDragEventArgs e)
         {
-            var keys = e.KeyStates;
         }
 
         private void MenuItem_Click(object sender, RoutedEventArgs e)
