@@ -54,24 +54,24 @@ namespace FennoTo.Controls
         {
             ContentsManager.Contents.CurrentCategory = category;
 
-            var list = ContentsManager.Contents.AllItems.Where(items =>
+            var list = ContentsManager.Contents.AllItems.Where(item =>
             {
-                if (!items.Deleted)
+                if (!item.Deleted)
                 {
 
-                    if (ContentsManager.Contents.SelectedPlaces.Count == 0 || ContentsManager.Contents.SelectedPlaces.Contains(items.InfoPlace))
+                    if (ContentsManager.Contents.SelectedPlaces.Count == 0 || ContentsManager.Contents.SelectedPlaces.Contains(item.InfoPlace))
                     {
-                        if (ContentsManager.Contents.SelectedKinds.Count == 0 || ContentsManager.Contents.SelectedKinds.Contains(items.InfoKind))
+                        if (ContentsManager.Contents.SelectedKinds.Count == 0 || ContentsManager.Contents.SelectedKinds.Contains(item.InfoKind))
                         {
-                            if (ContentsManager.Contents.SelectedTags.Count == 0 || items.InfoTags.Intersect(ContentsManager.Contents.SelectedTags).Count() > 0)
+                            if (ContentsManager.Contents.SelectedTags.Count == 0 || item.InfoTags.Intersect(ContentsManager.Contents.SelectedTags).Count() > 0)
                             {
                                 return ContentsManager.Contents.SelectedKeyword == "" ||
-                                    items.Title.Contains(ContentsManager.Contents.SelectedKeyword) ||
-                                    items.InfoDatetime.Contains(ContentsManager.Contents.SelectedKeyword) ||
-                                    items.InfoComment.Contains(ContentsManager.Contents.SelectedKeyword) ||
-                                    items.InfoPlace.Contains(ContentsManager.Contents.SelectedKeyword) ||
-                                    items.InfoKind.Contains(ContentsManager.Contents.SelectedKeyword) ||
-                                    string.Join(",", items.InfoTags.ToArray()).Contains(ContentsManager.Contents.SelectedKeyword);
+                                    item.Title.Contains(ContentsManager.Contents.SelectedKeyword) ||
+                                    item.InfoDatetime.Contains(ContentsManager.Contents.SelectedKeyword) ||
+                                    item.InfoComment.Contains(ContentsManager.Contents.SelectedKeyword) ||
+                                    item.InfoPlace.Contains(ContentsManager.Contents.SelectedKeyword) ||
+                                    item.InfoKind.Contains(ContentsManager.Contents.SelectedKeyword) ||
+                                    string.Join(",", item.InfoTags.ToArray()).Contains(ContentsManager.Contents.SelectedKeyword);
                             }
                         }
                     }
@@ -86,9 +86,9 @@ namespace FennoTo.Controls
                 if (dispAllforCategoryNon == true)
                 {
                     var protectedGroupList = list.Where(x => x is GroupItem && x.Protected).ToList();
-                    bool iFProtected = protectedGroupList.Any();
+                    bool hasProtectedGroup = protectedGroupList.Any();
 
-                    Utils.DoAfterCheckPassword(iFProtected, () =>
+                    Utils.DoAfterCheckPassword(hasProtectedGroup, () =>
                     {
                         UnProtected = true;
                     });
@@ -116,9 +116,9 @@ namespace FennoTo.Controls
                 if (dispGroupMember == true)
                 {
                     var protectedGroupList = list.Where(x => x is GroupItem && x.Protected).ToList();
-                    bool iFProtected = protectedGroupList.Any();
+                    bool hasProtectedGroup = protectedGroupList.Any();
 
-                    Utils.DoAfterCheckPassword(iFProtected, () =>
+                    Utils.DoAfterCheckPassword(hasProtectedGroup, () =>
                     {
                         UnProtected = true;
                     });
@@ -247,8 +247,8 @@ namespace FennoTo.Controls
             {
                 Utils.DoAfterCheckPassword(item.Protected, () =>
                 {
-                    var WndPreview = new WndPreview();
-                    WndPreview.ShowPreview(item as ImageItem);
+                    var wndPreview = new WndPreview();
+                    wndPreview.ShowPreview(item as ImageItem);
                 });
 
 
