@@ -1,7 +1,7 @@
 /*
  * A collapsible thumbnail picker that downloads an image list, shows it five items per page and
  * reports the chosen thumbnail through ThumbnailSelected. ShowImageList shows only the header and
- * calls CaltaLiaUtils.DownloadImageList. On success it builds a CaltaLiaThumbnail for each path,
+ * calls CaltaLiaUtils.DownloadImageList. On success it builds a CaltaLiaThumbnail for each id,
  * computes the page count and binds the first page's slice as the DataContext of the ListBox. On
  * failure, while the control is visible, a dialog offers a retry, which starts _Timer so
  * ShowImageList runs again 100 ms later; any other choice hides the list. _CurrentPage and
@@ -101,16 +101,16 @@ namespace FennoTo.Controls
             // A fresh list is started on every call, so a retry does not append to the thumbnails
             // from an earlier attempt.
             _ThumbnailList = new List<CaltaLiaThumbnail>();
-            CaltaLiaUtils.DownloadImageList(imageList =>
+            CaltaLiaUtils.DownloadImageList(fileIds =>
             {
-                foreach (string imagePath in imageList)
+                foreach (string fileId in fileIds)
                 {
-                    CaltaLiaThumbnail thumbnail = new CaltaLiaThumbnail(imagePath);
+                    CaltaLiaThumbnail thumbnail = new CaltaLiaThumbnail(fileId);
                     _ThumbnailList.Add(thumbnail);
                 }
 
                 _CurrentPage = 1;
-                // For example, 12 paths give ceil(12 / 5) = 3 pages. With no paths _TotalPage is
+                // For example, 12 ids give ceil(12 / 5) = 3 pages. With no ids _TotalPage is
                 // 0, and SetThumbnailImage(1) returns at once, so the thumbnails and page of an
                 // earlier load are cleared here first.
                 DataContext = _ThumbnailList;
