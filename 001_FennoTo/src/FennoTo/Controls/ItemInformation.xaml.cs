@@ -171,10 +171,10 @@ namespace FennoTo.Controls
             string labelName = JalsaLia.Common.GetLabelAttr(this);
             // The string is built after the state change, so it carries the new IsChecked value;
             // nothing is tracked when the control has no label name.
-            string str = $"{(sender as CheckBox).Content.ToString()}({(sender as CheckBox).IsChecked.ToString()})";
+            string eventAction = $"{(sender as CheckBox).Content.ToString()}({(sender as CheckBox).IsChecked.ToString()})";
             if (labelName != "")
             {
-                GoogleAnalyticsApi.TrackEvent(labelName, "チェックボックス", str, labelName);
+                GoogleAnalyticsApi.TrackEvent(labelName, "チェックボックス", eventAction, labelName);
             }
         }
 

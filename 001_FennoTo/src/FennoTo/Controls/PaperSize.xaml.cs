@@ -105,16 +105,16 @@ namespace FennoTo.Controls
                 return;
             }
 
-            double temp = TxtValue.Text.ToDoubleDef(0);
+            double value = TxtValue.Text.ToDoubleDef(0);
             if (e.Delta > 0)
             {
-                temp++;
+                value++;
             }
             else
             {
-                temp--;
+                value--;
             }
-            TxtValue.Text = ValidateValue(temp).ToString();
+            TxtValue.Text = ValidateValue(value).ToString();
         }
 
         /// <summary>
@@ -123,15 +123,15 @@ namespace FennoTo.Controls
         private void TxtValue_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Builds the text as it would read after the input replaces the current selection.
-            string temp = TxtValue.Text.Substring(0, TxtValue.SelectionStart);
-            temp += e.Text;
-            temp += TxtValue.Text.Substring(TxtValue.SelectionStart + TxtValue.SelectionLength);
+            string newText = TxtValue.Text.Substring(0, TxtValue.SelectionStart);
+            newText += e.Text;
+            newText += TxtValue.Text.Substring(TxtValue.SelectionStart + TxtValue.SelectionLength);
 
             // Using MinValue - 1 as the default puts unparsable text below the range, so
             // ValidateValue changes it and the input is refused. With MinValue 0, MaxValue 100 and
             // DecimalDigit 1, typing "4" after "12.3" gives 12.34, which rounds to 12.3, so the
             // keystroke is rejected.
-            double value = temp.ToDoubleDef(MinValue - 1);
+            double value = newText.ToDoubleDef(MinValue - 1);
             e.Handled = (ValidateValue(value) == value) ? false : true;
         }
 
