@@ -81,31 +81,31 @@ namespace FennoTo.Classes
                     {
                         if (x >= 0)
                         {
-                            var item1 = items[x];
+                            var item = items[x];
                             Bitmap src;
-                            if (item1.Protected && withProtectedIcon)
+                            if (item.Protected && withProtectedIcon)
                             {
                                 src = Properties.Resources.Protected;
                             }
                             else
                             {
-                                src = new Bitmap(item1.ThumbnailFilePath);
+                                src = new Bitmap(item.ThumbnailFilePath);
                             }
                             // 合成
-                            int k = 100;
+                            int size = 100;
                             if (items.Count == 1)
                             {
-                                k = 120;
+                                size = 120;
                             }
                             else if (items.Count < 3)
                             {
-                                k = 110;
+                                size = 110;
                             }
-                            graph.DrawImage(src, i * 10, i * 10, k, k);
+                            graph.DrawImage(src, i * 10, i * 10, size, size);
                             // Each bitmap is a new one (the resource getter makes a copy too), so it
                             // is released here and the thumbnail file is not left locked.
                             src.Dispose();
-                            graph.DrawRectangle(Pens.LightGray, i * 10, i * 10, k - 1, k - 1);
+                            graph.DrawRectangle(Pens.LightGray, i * 10, i * 10, size - 1, size - 1);
 
                             i++;
                         }
