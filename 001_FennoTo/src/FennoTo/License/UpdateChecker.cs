@@ -179,13 +179,13 @@ namespace FennoTo.License
         /// <summary>
         /// 解析されたupdate.txt読み取る
         /// </summary>
-        /// <param name="result">解析されたupdate.txt</param>
+        /// <param name="lines">解析されたupdate.txt</param>
         /// <param name="inKey">读取信息关键字</param>
         /// <returns>读取的信息</returns>
-        private static string GetValueFromUpdateInfo(List<string> result, string inKey)
+        private static string GetValueFromUpdateInfo(List<string> lines, string inKey)
         {
             string key = inKey + "=";
-            string info = result.Find(s => s.StartsWith(key, StringComparison.CurrentCultureIgnoreCase));
+            string info = lines.Find(s => s.StartsWith(key, StringComparison.CurrentCultureIgnoreCase));
 
             if (!string.IsNullOrEmpty(info))
             {
