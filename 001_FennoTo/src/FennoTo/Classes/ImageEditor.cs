@@ -285,14 +285,14 @@ namespace FennoTo.Classes {
             // Depth and channel count follow the source image, and Math.Abs keeps the allocated
             // size positive.
             OpenCvSharp.IplImage _dDest = new OpenCvSharp.IplImage(new OpenCvSharp.CvSize(Math.Abs(targetW), Math.Abs(targetH)), this.CurrentIplImage.Depth, this.CurrentIplImage.NChannels);
-            OpenCvSharp.CvMat _m = new OpenCvSharp.CvMat(3, 3, OpenCvSharp.MatrixType.F64C1);
-            OpenCvSharp.CvMat _mat1 = new OpenCvSharp.CvMat(4, 2, OpenCvSharp.MatrixType.F64C1, from);
-            OpenCvSharp.CvMat _mat2 = new OpenCvSharp.CvMat(4, 2, OpenCvSharp.MatrixType.F64C1, to);
+            OpenCvSharp.CvMat _homography = new OpenCvSharp.CvMat(3, 3, OpenCvSharp.MatrixType.F64C1);
+            OpenCvSharp.CvMat _fromMat = new OpenCvSharp.CvMat(4, 2, OpenCvSharp.MatrixType.F64C1, from);
+            OpenCvSharp.CvMat _toMat = new OpenCvSharp.CvMat(4, 2, OpenCvSharp.MatrixType.F64C1, to);
             // Four point pairs fix the homography; WarpPerspective then fills _dDest with cubic
             // interpolation, so for a 400 wide, 600 high target the chosen quadrilateral becomes
             // an upright 400 by 600 image.
-            Cv.FindHomography(_mat1, _mat2, _m);
-            CurrentIplImage.WarpPerspective(_dDest, _m, OpenCvSharp.Interpolation.Cubic);
+            Cv.FindHomography(_fromMat, _toMat, _homography);
+            CurrentIplImage.WarpPerspective(_dDest, _homography, OpenCvSharp.Interpolation.Cubic);
             // A transpose followed by a flip about Y turns the image 90 degrees right, a transpose
             // with a flip about X turns it 270 degrees right, and flipping both axes gives 180
             // degrees. Any other RotateIndex leaves the image as warped.
