@@ -101,7 +101,6 @@ namespace FennoTo.Classes
         {
             Thread thread = new Thread(new ThreadStart(() =>
             {
-                StringBuilder report = new StringBuilder();
                 int timeOut = Properties.Settings.Default.ConnectionTimeOut;
                 DateTime dtStart = DateTime.Now;
                 TimeSpan elapsedTime;
@@ -170,7 +169,6 @@ namespace FennoTo.Classes
         {
             Thread thread = new Thread(new ThreadStart(() =>
             {
-                StringBuilder report = new StringBuilder();
                 int timeOut = Properties.Settings.Default.ConnectionTimeOut;
                 DateTime dtStart = DateTime.Now;
                 TimeSpan elapsedTime;
@@ -322,7 +320,7 @@ namespace FennoTo.Classes
         /// <param name="progressCallback">進捗通知のコールバック</param>
         public static void DownloadQueueImage(Action<string> complateCallback, Action failedCallback, Action<DownloadProgressChangedEventArgs> progressCallback)
         {
-            string fileName = string.Empty;
+            string savedFilePath = string.Empty;
 
             using (var wc = new WebClient())
             {
@@ -345,10 +343,10 @@ namespace FennoTo.Classes
                             if (result.Length > 0)
                             {
                                 // Save File
-                                fileName = SaveDownloadImage(wc, result);
-                                if (File.Exists(fileName))
+                                savedFilePath = SaveDownloadImage(wc, result);
+                                if (File.Exists(savedFilePath))
                                 {
-                                    complateCallback(fileName);
+                                    complateCallback(savedFilePath);
                                 }
                                 else
                                 {
