@@ -209,7 +209,7 @@ namespace FennoTo.License
             }
         }
 
-        static string GetValueFromUpdateInfo(List<string> result, string inKey)
+        static string GetValueFromUpdateInfo(List<string> lines, string inKey)
         {
             // List.Find returns null when no line starts with the key, and the first matching line
             // wins; matching ignores case. For example, "Version=2.1" with key "version" yields
@@ -217,7 +217,7 @@ namespace FennoTo.License
             string key = inKey + "=";
 
             // 大文字小文字を区別しない
-            string hit = result.Find((string s) => s.StartsWith(key, StringComparison.CurrentCultureIgnoreCase));
+            string hit = lines.Find((string s) => s.StartsWith(key, StringComparison.CurrentCultureIgnoreCase));
 
             if (!string.IsNullOrEmpty(hit))
                 hit = hit.Substring(key.Length);

@@ -24,7 +24,7 @@ namespace FennoTo.Classes
     /// シングルトンで作成、変更時はSave()コールで保存
     /// XmlSerializerによってシリアライズ
     ///     ・プログラム直接使っている場合は<c>AppInfoManager.Params.プロパティ = XXX</c>
-    ///     、<c>AppInParamsoManager.Params.Save()</c>で設定変更と保存ができる
+    ///     、<c>AppInfoManager.Params.Save()</c>で設定変更と保存ができる
     ///     ・ParameterManager参照のものは<c>AppInfoManager.Params.プロパティ = XXX</c>
     ///     、<c>AppInfoManager.Params.Save</c>に続き<c>ParameterManager.Params.Refresh()</c>で設定変更
     /// </summary>
