@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Text;
 using System.IO;
 using System.Xml.Serialization;
 using System.Collections.ObjectModel;
